@@ -1,0 +1,7 @@
+namespace TransportMap.Logger
+{
+    /// <summary>
+    /// Callback that receives each log message.
+    /// </summary>
+    public delegate void WriteLog(string message);
+}
