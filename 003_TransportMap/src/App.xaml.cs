@@ -24,7 +24,7 @@ namespace TransportMap
         public App ()
         {
             TripHubClient.AppID = 29;
-            TripHubClient.AppType = AppType.TransitMap;
+            TripHubClient.AppType = AppType.Transport;
             InitializeComponent();
 
             MainPage = new MainPage();
