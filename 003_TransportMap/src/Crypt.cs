@@ -92,6 +92,6 @@ namespace TransportMap
             return sb.ToString();
         }
 
-        private static string key = "REPLACE_WITH_32_HEX_CHAR_AES_KEY";
+        private static string key = "447f613b5b3cfc8495233122df72b7f4";
     }
 }

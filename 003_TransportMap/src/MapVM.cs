@@ -1442,7 +1442,7 @@ namespace TransportMap
 
         private Command purchaseCancelledCommand;
 
-        public Command PurchaseCancelledCommand => purchaseCancelledCommand ?? (purchaseCancelledCommand = new Command(delegate
+        public Command PurchaseCancelledCommand => purchaseCancelledCommand ?? (purchaseCancelledCommand = new Command(delegate ()
         {
             Navigation.PopModalAsync();
         }));

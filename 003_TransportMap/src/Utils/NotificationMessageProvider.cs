@@ -11,8 +11,8 @@ namespace TransportMap.Utils
     public interface INotify
     {
         /// <summary>
-        /// Both duration -1 and actionText "OK" are defaults, so callers may omit them.
+        /// No action, duration -1 and positiveButtonTitle "OK" are defaults, so callers may omit them.
         /// </summary>
-        void Notify(string message, PostAction action, int duration = -1, string actionText = "OK");
+        void Notify(string message, PostAction onClickCommand = null, int duration = -1, string positiveButtonTitle = "OK");
     }
 }

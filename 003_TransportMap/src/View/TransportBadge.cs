@@ -1,6 +1,7 @@
 using System;
 using Xamarin.Forms;
 using TransportMap.Model;
+using TransportMap.Utils;
 
 namespace TransportMap.View
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TransportMap.Model;
+using TransportMap.Utils;
 using Xamarin.Forms;
 
 namespace TransportMap.View

@@ -1,0 +1,18 @@
+using TransportMap.Model;
+using Xunit;
+
+namespace TransportMap.Tests
+{
+    public class SearchNameTests
+    {
+        [Fact]
+        public void PolishNameIsFoundByItsAsciiSpelling()
+        {
+            var station = new TransportStation { Name = "Zażółć Gęślą Jaźń, ŁÓDŹ" };
+
+            // The search compares SimplifiedName with the typed text in upper case.
+            Assert.Equal("ZAZOLC GESLA JAZN, LODZ", station.SimplifiedName);
+            Assert.True(station.SimplifiedName.IndexOf("gesla jazn".ToUpper()) >= 0);
+        }
+    }
+}
