@@ -6,7 +6,9 @@ using Java.Lang;
 using Xamarin.Forms;
 using Plugin.CurrentActivity;
 using Android.OS;
+using TransportMap.Data;
 
+[assembly: Dependency(typeof(TransportMap.Droid.DependencyInterfaces))]
 namespace TransportMap.Droid
 {
     /// <summary>
@@ -24,7 +26,7 @@ namespace TransportMap.Droid
             // Only quarter turns count as landscape; Rotation0 and Rotation180 both fall through
             // to portrait.
             if (orientation == Android.Views.SurfaceOrientation.Rotation90 || orientation == Android.Views.SurfaceOrientation.Rotation270) {
-                return DeviceOrientations.Lanscape;
+                return DeviceOrientations.Landscape;
             }
             return DeviceOrientations.Portrait;
         }
@@ -44,7 +46,7 @@ namespace TransportMap.Droid
             // Uri.Parse unchanged.
             if (url == null)
             {
-                url = "https://play.google.com/store/apps/details?id=net.selsalin.transport.florence";
+                url = MapProperties.app_uri_droid;
             }
             var uri = Android.Net.Uri.Parse(url);
             var intent = new Intent(Intent.ActionView, uri);
@@ -64,7 +66,7 @@ namespace TransportMap.Droid
                 var title = context.Resources.GetString(Resource.String.share_app);
                 Intent sendIntent = new Intent();
                 sendIntent.SetAction(Intent.ActionSend);
-                sendIntent.PutExtra(Intent.ExtraText, "https://play.google.com/store/apps/details?id=net.selsalin.transport.florence");
+                sendIntent.PutExtra(Intent.ExtraText, MapProperties.app_uri_droid);
                 sendIntent.SetType("text/plain");
                 sendIntent.AddFlags(ActivityFlags.NewTask);
 

@@ -12,7 +12,6 @@ using Android.Runtime;
 using Android.Views;
 using Google.Android.Material.Snackbar;
 
-using Localization;
 using Xamarin.Essentials;
 using Com.Mapbox.Mapboxsdk;
 using Com.Mapbox.Mapboxsdk.Geometry;
@@ -41,6 +40,7 @@ namespace TransportMap.Droid
     /// </summary>
     [Activity(
        Label = "@string/app_name",
+        MainLauncher = true,
         Theme = "@style/MainTheme.Base",
         ConfigurationChanges =
             ConfigChanges.Orientation |
@@ -60,10 +60,9 @@ namespace TransportMap.Droid
 
         public override void OnBackPressed()
         {
-            // On the info and FAQ pages, back closes that modal; anywhere else the app goes to the
+            // On the routes page, back closes that modal; anywhere else the app goes to the
             // background instead of finishing.
-            if ( MapVM.Instance.CurrentPage == Pages.INFORI
-            || MapVM.Instance.CurrentPage == Pages.FAQ )
+            if ( MapVM.Instance.CurrentPage == Pages.ROUTES )
             {
                 MapVM.Instance.Navigation?.PopModalAsync();
             }
@@ -377,7 +376,7 @@ namespace TransportMap.Droid
                  && !DependencyService.Get<IMapboxMethods>().IsLocationVisible(locationHelper.Latitude, locationHelper.Longitude) )
                 {
                     new AlertDialog.Builder(this)
-                    .SetMessage(Strings.dlg_location_move_outside_visible_region)
+                    .SetMessage(VResources.Get("dlg_location_move_outside_visible_region"))
                     .SetPositiveButton(
                         "OK",
                         delegate (object obj, DialogClickEventArgs args)
@@ -385,7 +384,7 @@ namespace TransportMap.Droid
                             MoveCameraToLocation(map, locationHelper.Latitude, locationHelper.Longitude);
                         })
                     .SetNegativeButton(
-                        Strings.feedback_question_negative_n,
+                        VResources.Get("feedback_question_negative_n"),
                         delegate (object obj, DialogClickEventArgs args) {})
                     .Create()
                     .Show();
@@ -462,12 +461,12 @@ namespace TransportMap.Droid
             // first.
             TPointFeature userPointFeature = new TPointFeature(-2, longitude, latitude);
             await DependencyService.Get<IMapboxMethods>().SetPointFeatureSource(new List<TPointFeature>() { userPointFeature }, "s-user-location", false);
-            DependencyService.Get<IMapboxMethods>().ShowLayers("l-user-location-custom");
+            DependencyService.Get<IMapboxMethods>().ShowLayers(new[] { "l-user-location-custom" });
         }
 
         private static void HideUserLocationOnMap()
         {
-            DependencyService.Get<IMapboxMethods>().HideLayers("l-user-location-custom");
+            DependencyService.Get<IMapboxMethods>().HideLayers(new[] { "l-user-location-custom" });
         }
         
         private void SetAppLang()

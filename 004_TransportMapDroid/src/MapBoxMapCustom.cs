@@ -16,9 +16,9 @@ using Color = Android.Graphics.Color;
 using Plugin.CurrentActivity;
 using Com.Mapbox.Mapboxsdk.Camera;
 using Com.Mapbox.Mapboxsdk.Style.Expressions;
-using TransportMap.AppResx;
 using static Com.Mapbox.Mapboxsdk.Style.Layers.Layer;
 
+[assembly: Xamarin.Forms.Dependency(typeof(TransportMap.Droid.MapBoxMapCustom))]
 namespace TransportMap.Droid
 {
     // override all required methods for MapBox

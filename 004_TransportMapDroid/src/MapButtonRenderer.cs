@@ -10,7 +10,7 @@ using AndroidX.Core.Content;
 using Xamarin.Forms;
 using Button = Xamarin.Forms.Button;
 
-[assembly: ExportRenderer(typeof(MapButton), typeof(MapButtonRenderer))]
+[assembly: ExportRenderer(typeof(TransportMap.MapButton), typeof(MapButtonRenderer))]
 namespace TransportMap.Droid
 {
     /// <summary>

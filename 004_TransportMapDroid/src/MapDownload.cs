@@ -13,6 +13,7 @@ using Android.Locations;
 using Android.Content;
 
 using TransportMap.Droid;
+using TransportMap.Data;
 using Mapbox = Com.Mapbox.Mapboxsdk;
 
 namespace TransportMap.Droid {
@@ -36,7 +37,7 @@ namespace TransportMap.Droid {
             if (!await MainActivity.CheckPermissions(false, true))
             {
                 // No permissions granted, so the download offline map process will be ended
-                MainActivity.NotifyStatic(Localization.Strings.dialog_no_permissions_for_download_offline_map);
+                MainActivity.NotifyStatic(VResources.Get("dialog_no_permissions_for_download_offline_map"));
                 System.Console.WriteLine("CheckPhoneState permissions was not granted. " +
                     "Offline map download process were not started.");
                 return;
@@ -46,7 +47,7 @@ namespace TransportMap.Droid {
             Mapbox.Offline.OfflineManager offlineManager = Mapbox.Offline.OfflineManager.GetInstance(Android.App.Application.Context);
 
             // Create a bounding box for the offline region
-            string value = "10;16;4383;1114;4373;1131";
+            string value = MapProperties.map_bounds;
             string[] values = value.Split(new char[] { ';' });
             // The packed string holds min zoom, max zoom, then four coordinates in hundredths of a
             // degree.
@@ -54,12 +55,12 @@ namespace TransportMap.Droid {
             double mapMaxZoom = double.Parse(values[1], System.Globalization.CultureInfo.InvariantCulture); // 16
             // These four parse with the current culture, unlike the zoom values, which use the
             // invariant culture.
-            double boundsLatMin = double.Parse(values[2]) / 100d; // 43.83
-            double boundsLonMin = double.Parse(values[3]) / 100d; // 11.14
+            double boundsLatMin = double.Parse(values[2]) / 100d; // 51.23
+            double boundsLonMin = double.Parse(values[3]) / 100d; // 16.80
             // The minimum latitude is larger than the maximum here; the bounds builder only
             // includes the two points, so the order does not matter.
-            double boundsLatMax = double.Parse(values[4]) / 100d; // 43.73
-            double boundsLonMax = double.Parse(values[5]) / 100d; // 11.31
+            double boundsLatMax = double.Parse(values[4]) / 100d; // 51.03
+            double boundsLonMax = double.Parse(values[5]) / 100d; // 17.15
 
             LatLngBounds latLngBounds = new LatLngBounds.Builder().Include(new LatLng(boundsLatMin, boundsLonMin))
                                                                     .Include(new LatLng(boundsLatMax, boundsLonMax))

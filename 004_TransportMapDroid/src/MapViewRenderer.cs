@@ -33,7 +33,9 @@ using TransportMap.Logger;
 using Android.Views;
 using AndroidX.Lifecycle;
 using Java.Interop;
+using TransportMap.Data;
 
+[assembly: ExportRenderer(typeof(TransportMap.XamarinMapView), typeof(TransportMap.Droid.MapViewRenderer))]
 namespace TransportMap.Droid
 {
     using Logger = TransportMap.Logger.Logger;
@@ -165,8 +167,8 @@ namespace TransportMap.Droid
             // Force map zoom and coords
             mainActivity.map.AnimateCamera(CameraUpdateFactory
                 .NewCameraPosition(new CameraPosition.Builder()
-                .Target(new LatLng(43.764357, 11.254195))
-                .Zoom(14d)
+                .Target(new LatLng(MapProperties.MAP_START_LAT, MapProperties.MAP_START_LON))
+                .Zoom(MapProperties.MAP_START_ZOOM)
                 .Build()));
 
             // Tilt and rotation are turned off, so the map is always shown flat with north up.

@@ -1,6 +1,6 @@
 using System;
 using Com.Mapbox.Mapboxsdk.Offline;
-using Localization;
+using TransportMap.Data;
 using TransportMap.Logger;
 using TransportMap.Utils;
 namespace TransportMap.Droid
@@ -49,17 +49,17 @@ namespace TransportMap.Droid
                 // later complete statuses are ignored.
                 if (MapVM.Instance.IsMapDownloading)
                 {
-                    MapVM.Instance.SetProgress(100, string.Format(Strings.map_downloading, 100));
+                    MapVM.Instance.SetProgress(100, string.Format(VResources.Get("map_downloading"), 100));
                     MapVM.Instance.IsBusy = false;
                     MapVM.Instance.IsMapDownloaded = true;
                     MapVM.Instance.IsMapDownloading = false;
-                    MapVM.Instance.NotificationManager?.Notify(Strings.dialog_map_download_finished_title, null, 4000, "OK");
+                    MapVM.Instance.NotificationManager?.Notify(VResources.Get("dialog_map_download_finished_title"), null, 4000, "OK");
                 }
             }
             else if (status.IsRequiredResourceCountPrecise)
             {
                 MapVM.Instance.IsMapDownloading = true;
-                MapVM.Instance.SetProgress((int)progress, string.Format(Strings.map_downloading, (int) progress));
+                MapVM.Instance.SetProgress((int)progress, string.Format(VResources.Get("map_downloading"), (int) progress));
             }
         } 
     }

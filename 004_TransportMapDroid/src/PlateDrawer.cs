@@ -125,9 +125,9 @@ namespace TransportMap.Droid
                 {
                     paintForPlates.Color = Color.Black;
 
-                    // TopLeft anchors both rows to the left edge; any other alignment anchors them
+                    // Left anchors both rows to the left edge; any other alignment anchors them
                     // to the right edge.
-                    if (align == LabelAlign.TopLeft)
+                    if (align == LabelAlign.Left)
                     {
                         // The black outline is two overlapping rounded rects, so the narrower row
                         // gets its own outline instead of a full rectangle.
@@ -159,7 +159,7 @@ namespace TransportMap.Droid
                     }
 
                     paintForPlates.Color = Color.White;
-                    if (align == LabelAlign.TopLeft)
+                    if (align == LabelAlign.Left)
                     {
                         // White fill inside the name row, inset by one pixel to leave the black
                         // border visible.
@@ -187,7 +187,7 @@ namespace TransportMap.Droid
                     var tw = (int)Math.Ceiling(paintForPlates.MeasureText(line.Name)) + 2 * TextPadding;
 
                     paintForPlates.Color = Color.ParseColor($"#{line.Color}");
-                    if (align == LabelAlign.TopLeft)
+                    if (align == LabelAlign.Left)
                     {
                         cover.DrawRoundRect(1 + rectEnd, 1, 1 + rectEnd + tw, PlateHeight - 1, PlateRadius, PlateRadius, paintForPlates);
                     }
@@ -199,7 +199,7 @@ namespace TransportMap.Droid
                     }
 
                     paintForPlates.Color = Color.White;
-                    if (align == LabelAlign.TopLeft)
+                    if (align == LabelAlign.Left)
                     {
                         cover.DrawText(line.Name, 1 + rectEnd + TextPadding, PlateHeight * 3 / 4, paintForPlates);
                         // White one-pixel separator after each badge, drawn in the gap counted
@@ -215,7 +215,7 @@ namespace TransportMap.Droid
                 }
                 // draw text
                 paintForPlates.Color = Color.Black;
-                if (align == LabelAlign.TopLeft)
+                if (align == LabelAlign.Left)
                 {
                     // Single-row plates put the name after the last badge; two-row plates put it
                     // at the left of the second row, one pixel up to match the overlapping

@@ -1,0 +1,64 @@
+// Stands in for Mono.Android's Android.OS: the saved-state bundle, the device's build version and
+// the strict-mode policy.
+namespace Android.OS
+{
+    /// <summary>Saved state; the device never saves any, so it is passed as null or empty.</summary>
+    public sealed class Bundle : Java.Lang.Object
+    {
+    }
+
+    public enum BuildVersionCodes
+    {
+        Gingerbread = 9,
+        JellyBeanMr1 = 17,
+        Lollipop = 21,
+        M = 23,
+        P = 28,
+        Q = 29,
+    }
+
+    public static class Build
+    {
+        public static class VERSION
+        {
+            /// <summary>The stand-in phone runs Android 10.</summary>
+            public static BuildVersionCodes SdkInt => BuildVersionCodes.Q;
+        }
+    }
+
+    public static class StrictMode
+    {
+        static ThreadPolicy threadPolicy;
+
+        public static void SetThreadPolicy(ThreadPolicy policy)
+        {
+            threadPolicy = policy;
+        }
+
+        public sealed class ThreadPolicy : Java.Lang.Object
+        {
+            readonly bool permitAll;
+
+            ThreadPolicy(bool permitAll)
+            {
+                this.permitAll = permitAll;
+            }
+
+            public sealed class Builder : Java.Lang.Object
+            {
+                bool permitAll;
+
+                public Builder PermitAll()
+                {
+                    permitAll = true;
+                    return this;
+                }
+
+                public ThreadPolicy Build()
+                {
+                    return new ThreadPolicy(permitAll);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,37 @@
+// Stands in for Plugin.CurrentActivity: holds the activity it is given.
+using Android.App;
+using Android.OS;
+
+namespace Plugin.CurrentActivity
+{
+    public interface ICurrentActivity
+    {
+        Activity Activity { get; set; }
+
+        void Init(Application application);
+
+        void Init(Activity activity, Bundle bundle);
+    }
+
+    public static class CrossCurrentActivity
+    {
+        public static ICurrentActivity Current { get; } = new CurrentActivityImplementation();
+
+        sealed class CurrentActivityImplementation : ICurrentActivity
+        {
+            public Activity Activity { get; set; }
+
+            public Application Application { get; private set; }
+
+            public void Init(Application application)
+            {
+                Application = application;
+            }
+
+            public void Init(Activity activity, Bundle bundle)
+            {
+                Activity = activity;
+            }
+        }
+    }
+}

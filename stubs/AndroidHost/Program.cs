@@ -1,0 +1,391 @@
+// Stand-in only (no Android counterpart): the device's part of running the app. It starts the app
+// as Android does (MainApplication, then the launcher activity: create, start, resume), reads the
+// user's actions from standard input, one a line, and delivers each where Android would; what the
+// app shows is written to standard output. "quit" or the end of input closes the app (pause, stop,
+// destroy). The views are found in the app's Forms visual tree by the names its pages give them.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using Android.Host;
+using Android.OS;
+using Android.Runtime;
+using Com.Mapbox.Mapboxsdk.Geometry;
+using Dialogs.Views;
+using TransportMap;
+using TransportMap.Droid;
+using TransportMap.Model;
+using TransportMap.View;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using AViewGroup = Android.Views.ViewGroup;
+using FormsImageButton = TransportMap.View.ImageButton;
+using FormsProgressBar = TransportMap.View.ProgressBar;
+using FormsView = Xamarin.Forms.View;
+
+namespace AndroidHost
+{
+    static class Program
+    {
+        const string Help = "actions: search TEXT | tap N|TEXT | fab | menu | map LAT,LON | answer N|TEXT | back | layers | page | quit";
+
+        static MainActivity activity;
+
+        static readonly Lifecycle lifecycle = new Lifecycle();
+
+        /// <summary>The last numbered list shown: what "tap N" taps.</summary>
+        static readonly List<(string text, Action tap)> choices = new List<(string, Action)>();
+
+        static int Main()
+        {
+            // The app's files folder (Android's /data/data/<package>/files, .NET's Personal folder
+            // there): ANDROID_FILES_DIR, else files/ beside this program.
+            string files = Path.GetFullPath(Environment.GetEnvironmentVariable("ANDROID_FILES_DIR") ?? Path.Combine(AppContext.BaseDirectory, "files"));
+            Directory.CreateDirectory(files);
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", files);
+
+            Looper.MainLooper.Send(() =>
+            {
+                var application = new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
+                application.PerformCreate();
+                application.RegisterActivityLifecycleCallbacks(lifecycle);
+            });
+            Looper.MainLooper.Send(() =>
+            {
+                activity = new MainActivity();
+                activity.PerformCreate(null);
+                Watch();
+            });
+            Looper.MainLooper.Send(activity.PerformStart);
+            Looper.MainLooper.Send(activity.PerformResume);
+            Looper.MainLooper.WaitForIdle();
+            Screen.Show(Help);
+
+            string line;
+            while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
+            {
+                try
+                {
+                    Deliver(line.Trim());
+                }
+                catch (Exception ex)
+                {
+                    Screen.Show("! " + ex.Message);
+                }
+                Looper.MainLooper.WaitForIdle();
+            }
+
+            if (lifecycle.Resumed)
+            {
+                Looper.MainLooper.Send(activity.PerformPause);
+            }
+            if (lifecycle.Started)
+            {
+                Looper.MainLooper.Send(activity.PerformStop);
+            }
+            Looper.MainLooper.Send(activity.PerformDestroy);
+            Looper.MainLooper.WaitForIdle();
+            return 0;
+        }
+
+        static Page MainPage => Xamarin.Forms.Application.Current.MainPage;
+
+        static Page TopPage => MainPage.Navigation.ModalStack.LastOrDefault() ?? MainPage;
+
+        static SearchView SearchBar => MainPage.FindByName<SearchView>("searchBar");
+
+        /// <summary>Prints what the app shows by itself: progress, search results, messages and pages.</summary>
+        static void Watch()
+        {
+            int progress = -1;
+            FormsProgressBar progressBar = MainPage.FindByName<FormsProgressBar>("progressBar");
+            progressBar.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == FormsProgressBar.ProgressProperty.PropertyName && (int)progressBar.Progress != progress)
+                {
+                    progress = (int)progressBar.Progress;
+                    Screen.Show($"progress {progress}% {progressBar.ProgressTitle}".TrimEnd());
+                }
+            };
+            SearchBar.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == SearchView.StationResultsProperty.PropertyName)
+                {
+                    ShowResults();
+                }
+            };
+            DialogView dialogView = MainPage.FindByName<DialogView>("dialogView");
+            dialogView.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == DialogView.MessageProperty.PropertyName && dialogView.Message != null)
+                {
+                    Looper.MainLooper.Post(() => Screen.Show("message: " + string.Join(" | ", Texts(dialogView, Rectangle.Zero, null))));
+                }
+            };
+            Xamarin.Forms.Application.Current.ModalPushed += (s, e) => Looper.MainLooper.Post(ShowPage);
+            Xamarin.Forms.Application.Current.ModalPopped += (s, e) => Looper.MainLooper.Post(ShowPage);
+        }
+
+        static void Deliver(string line)
+        {
+            int space = line.IndexOf(' ');
+            string action = space < 0 ? line : line.Substring(0, space);
+            string argument = space < 0 ? "" : line.Substring(space + 1).Trim();
+            switch (action)
+            {
+                case "":
+                    break;
+                case "search":
+                    Looper.MainLooper.Send(() =>
+                    {
+                        // A tap on the search box focuses it; the keyboard then types the text.
+                        Entry entry = SearchBar.Descendants().OfType<Entry>().First();
+                        entry.Focus();
+                        entry.Text = argument;
+                    });
+                    break;
+                case "tap":
+                    Looper.MainLooper.Send(() => TapChoice(argument));
+                    break;
+                case "fab":
+                    Looper.MainLooper.Send(() => Tap(MainPage.FindByName<MapButton>("fabButton")));
+                    break;
+                case "menu":
+                    // The menu button is the last button of the search bar's card.
+                    Looper.MainLooper.Send(() => Tap(((Layout<FormsView>)SearchBar.Content).Children.OfType<FormsImageButton>().Last()));
+                    break;
+                case "map":
+                    string[] parts = argument.Split(',');
+                    var point = new LatLng(double.Parse(parts[0], CultureInfo.InvariantCulture), double.Parse(parts[1], CultureInfo.InvariantCulture));
+                    if (activity.map == null || !activity.map.PerformClick(point))
+                    {
+                        Screen.Show("(the map is not ready)");
+                    }
+                    break;
+                case "answer":
+                    if (!Screen.Answer(argument))
+                    {
+                        Screen.Show(Screen.Pending.Count == 0 ? "(nothing to answer)" : "(no such choice)");
+                    }
+                    break;
+                case "back":
+                    Looper.MainLooper.Send(activity.PerformBackPressed);
+                    break;
+                case "layers":
+                    Looper.MainLooper.Send(() =>
+                    {
+                        foreach (string text in activity.map?.Style?.Describe() ?? new[] { "(no map style)" })
+                        {
+                            Screen.Show(text);
+                        }
+                    });
+                    break;
+                case "page":
+                    Looper.MainLooper.Send(ShowPage);
+                    break;
+                default:
+                    Screen.Show(Help);
+                    break;
+            }
+        }
+
+        static void ShowResults()
+        {
+            List<TransportLine> lines = SearchBar.LineResults ?? new List<TransportLine>();
+            List<TransportStation> stations = SearchBar.StationResults ?? new List<TransportStation>();
+            if (lines.Count == 0 && stations.Count == 0)
+            {
+                if (!string.IsNullOrEmpty(SearchBar.SearchText))
+                {
+                    Screen.Show("results: none");
+                }
+                return;
+            }
+            lock (choices)
+            {
+                choices.Clear();
+                // As many as the search card has badges for.
+                choices.AddRange(lines.Take(20).Select(l => (l.Name, (Action)(() => TapBadge(b => b.Line == l)))));
+                choices.AddRange(stations.Take(10).Select(st => (st.Name, (Action)(() => TapBadge(b => b.Station == st)))));
+                int shownLines = Math.Min(lines.Count, 20);
+                if (shownLines > 0)
+                {
+                    Screen.Show("lines: " + string.Join("  ", Enumerable.Range(0, shownLines).Select(i => $"{i + 1}) {choices[i].text}")));
+                }
+                if (choices.Count > shownLines)
+                {
+                    Screen.Show("stations: " + string.Join("  ", Enumerable.Range(shownLines, choices.Count - shownLines).Select(i => $"{i + 1}) {choices[i].text}")));
+                }
+            }
+        }
+
+        static void TapBadge(Func<TransportBadge, bool> match)
+        {
+            Tap(SearchBar.Descendants().OfType<TransportBadge>().First(b => b.Parent != null && b.Parent != SearchBar.Content && match(b)));
+        }
+
+        /// <summary>The open page and what it shows; the items of its lists are numbered for "tap N".</summary>
+        static void ShowPage()
+        {
+            Page page = TopPage;
+            Screen.Show("page: " + page.GetType().Name);
+            lock (choices)
+            {
+                if (page.Descendants().OfType<ListView>().Any())
+                {
+                    choices.Clear();
+                }
+                Size screen = Device.Info.ScaledScreenSize;
+                foreach (string text in Texts(page, Rectangle.Zero, new Rectangle(0, 0, screen.Width, screen.Height)))
+                {
+                    Screen.Show("  " + text);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The texts of the visible elements, in reading order: labels, buttons in brackets,
+        /// entries, and list items numbered. With a clip, only what is within it and within each
+        /// element around it (Android clips children to their parents) shows.
+        /// </summary>
+        static IEnumerable<string> Texts(Element element, Rectangle parent, Rectangle? clip)
+        {
+            Rectangle bounds = parent;
+            if (element is VisualElement visual)
+            {
+                bounds = new Rectangle(parent.X + visual.X + visual.TranslationX, parent.Y + visual.Y + visual.TranslationY, visual.Width, visual.Height);
+                if (!visual.IsVisible || visual.Opacity == 0)
+                {
+                    yield break;
+                }
+                if (clip != null && !(element is Page))
+                {
+                    clip = clip.Value.Intersect(bounds);
+                    if (clip.Value.Width <= 0 || clip.Value.Height <= 0)
+                    {
+                        yield break;
+                    }
+                }
+            }
+            string own = element switch
+            {
+                Label label => label.FormattedText?.ToString() ?? label.Text,
+                Button button => string.IsNullOrEmpty(button.Text) ? null : "[" + button.Text + "]",
+                Entry entry => "Entry: " + (string.IsNullOrEmpty(entry.Text) ? entry.Placeholder : entry.Text),
+                _ => null,
+            };
+            if (!string.IsNullOrWhiteSpace(own))
+            {
+                yield return own;
+            }
+            if (element is ListView list)
+            {
+                var items = list.TemplatedItems;
+                for (int i = 0; i < items.Count; i++)
+                {
+                    int index = i;
+                    Cell cell = items[index];
+                    string text = string.Join(" ", cell is ViewCell viewCell ? Texts(viewCell.View, Rectangle.Zero, null) : new string[0]);
+                    choices.Add((text, () => list.NotifyRowTapped(index, cell)));
+                    yield return $"{choices.Count}) {text}";
+                }
+                yield break;
+            }
+            foreach (Element child in ((IElementController)element).LogicalChildren.ToList())
+            {
+                foreach (string text in Texts(child, bounds, clip))
+                {
+                    yield return text;
+                }
+            }
+        }
+
+        /// <summary>Taps the item numbered N in the last list shown, or the first one (or visible element) showing the text.</summary>
+        static void TapChoice(string argument)
+        {
+            Action tap;
+            lock (choices)
+            {
+                tap = int.TryParse(argument, out int number) && number >= 1 && number <= choices.Count
+                    ? choices[number - 1].tap
+                    : choices.Where(c => string.Equals(c.text, argument, StringComparison.OrdinalIgnoreCase))
+                        .Concat(choices.Where(c => c.text.IndexOf(argument, StringComparison.OrdinalIgnoreCase) >= 0))
+                        .Select(c => c.tap).FirstOrDefault();
+            }
+            if (tap == null)
+            {
+                // A button showing the text, else a label showing it.
+                Element shown = (Element)TopPage.Descendants().OfType<Button>().FirstOrDefault(b => b.IsVisible && string.Equals(b.Text, argument, StringComparison.OrdinalIgnoreCase))
+                    ?? TopPage.Descendants().OfType<Label>().FirstOrDefault(l => l.IsVisible && string.Equals(l.Text, argument, StringComparison.OrdinalIgnoreCase));
+                tap = shown != null ? () => Tap(shown) : (Action)null;
+            }
+            if (tap == null)
+            {
+                Screen.Show("(nothing shows " + argument + ")");
+                return;
+            }
+            tap();
+        }
+
+        /// <summary>
+        /// A tap on the element goes where the platform takes it: to the native control of its
+        /// renderer, a button's click, an ImageButton's NativeClick or a tap gesture - of the
+        /// element or, failing that, of the nearest element around it.
+        /// </summary>
+        static void Tap(Element element)
+        {
+            for (Element e = element; e != null; e = e.Parent)
+            {
+                if (e is VisualElement visual && Platform.GetRenderer(visual)?.View is AViewGroup group
+                    && group.ChildCount > 0 && group.GetChildAt(0).PerformClick())
+                {
+                    return;
+                }
+                if (e is Button button)
+                {
+                    ((IButtonController)button).SendClicked();
+                    return;
+                }
+                if (e is FormsImageButton imageButton)
+                {
+                    imageButton.NativeClick();
+                    return;
+                }
+                if (e is FormsView view && view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer gesture)
+                {
+                    gesture.SendTapped(view);
+                    return;
+                }
+            }
+        }
+        }
+
+    /// <summary>Whether the activity is started and resumed, as the application hears it.</summary>
+    sealed class Lifecycle : Java.Lang.Object, Android.App.Application.IActivityLifecycleCallbacks
+    {
+        public bool Started { get; private set; }
+
+        public bool Resumed { get; private set; }
+
+        public void OnActivityCreated(Android.App.Activity activity, Bundle savedInstanceState)
+        {
+        }
+
+        public void OnActivityStarted(Android.App.Activity activity) => Started = true;
+
+        public void OnActivityResumed(Android.App.Activity activity) => Resumed = true;
+
+        public void OnActivityPaused(Android.App.Activity activity) => Resumed = false;
+
+        public void OnActivityStopped(Android.App.Activity activity) => Started = false;
+
+        public void OnActivitySaveInstanceState(Android.App.Activity activity, Bundle outState)
+        {
+        }
+
+        public void OnActivityDestroyed(Android.App.Activity activity)
+        {
+        }
+    }
+}

@@ -1,0 +1,61 @@
+// Stands in for the Mapbox Android SDK's entry point (Com.Mapbox.Mapboxsdk.Mapbox) and telemetry
+// switch (Com.Mapbox.Android.Telemetry); the namespaces the head only names are here too.
+using Android.Content;
+
+namespace Com.Mapbox.Mapboxsdk
+{
+    public class Mapbox
+    {
+        static Mapbox instance;
+
+        Mapbox(Context context, string accessToken)
+        {
+            Context = context;
+            AccessToken = accessToken;
+        }
+
+        internal Context Context { get; }
+
+        internal string AccessToken { get; }
+
+        public static Mapbox GetInstance(Context context, string accessToken)
+        {
+            return instance ?? (instance = new Mapbox(context.ApplicationContext, accessToken));
+        }
+    }
+}
+
+namespace Com.Mapbox.Android.Telemetry
+{
+    public static class TelemetryEnabler
+    {
+        public enum State
+        {
+            Enabled,
+            Disabled,
+        }
+
+        internal static State Current { get; private set; } = State.Enabled;
+
+        public static State UpdateTelemetryState(State state)
+        {
+            return Current = state;
+        }
+    }
+}
+
+// The head's MapViewRenderer names these two namespaces in its usings and calls nothing of them;
+// one type each (as the SDK has) keeps the usings valid.
+namespace Com.Mapbox.Mapboxsdk.Annotations
+{
+    public class Marker
+    {
+    }
+}
+
+namespace Com.Mapbox.Mapboxsdk.Maps.Widgets
+{
+    public class CompassView
+    {
+    }
+}
