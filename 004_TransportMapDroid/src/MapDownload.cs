@@ -16,6 +16,7 @@ using TransportMap.Droid;
 using TransportMap.Data;
 using Mapbox = Com.Mapbox.Mapboxsdk;
 
+[assembly: Xamarin.Forms.Dependency(typeof(TransportMap.Droid.MapDownload))]
 namespace TransportMap.Droid {
     /// <summary>
     /// Downloads one fixed city area for offline use through the Mapbox offline manager.

@@ -130,6 +130,10 @@ namespace TransportMap.Droid
                     // Map setup continues in OnMapReady once the map is available.
                     mainActivity.mapView.GetMapAsync(this);
 
+                    // Pause, resume and low memory reach the map view through this renderer.
+                    mainActivity.Lifecycle.AddObserver(this);
+                    mainActivity.RegisterComponentCallbacks(this);
+
                     // Disable telemetry
                     TelemetryEnabler.UpdateTelemetryState(TelemetryEnabler.State.Disabled);
 

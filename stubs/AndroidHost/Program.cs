@@ -8,6 +8,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
 using Android.Host;
 using Android.OS;
 using Android.Runtime;
@@ -28,7 +30,7 @@ namespace AndroidHost
 {
     static class Program
     {
-        const string Help = "actions: search TEXT | tap N|TEXT | fab | menu | map LAT,LON | answer N|TEXT | back | layers | page | quit";
+        const string Help = "actions: search TEXT | tap N|TEXT | fab | menu | map LAT,LON | answer N|TEXT | back | open | touch schedule | lowmemory | layers | page | quit";
 
         static MainActivity activity;
 
@@ -36,6 +38,9 @@ namespace AndroidHost
 
         /// <summary>The last numbered list shown: what "tap N" taps.</summary>
         static readonly List<(string text, Action tap)> choices = new List<(string, Action)>();
+
+        /// <summary>Set when the search results have come.</summary>
+        static readonly ManualResetEventSlim searched = new ManualResetEventSlim();
 
         static int Main()
         {
@@ -51,14 +56,16 @@ namespace AndroidHost
                 application.PerformCreate();
                 application.RegisterActivityLifecycleCallbacks(lifecycle);
             });
+            // As Android launches an activity: create, start and resume in one message of the
+            // main thread, so nothing posted meanwhile (the map coming ready) runs in between.
             Looper.MainLooper.Send(() =>
             {
                 activity = new MainActivity();
                 activity.PerformCreate(null);
                 Watch();
+                activity.PerformStart();
+                activity.PerformResume();
             });
-            Looper.MainLooper.Send(activity.PerformStart);
-            Looper.MainLooper.Send(activity.PerformResume);
             Looper.MainLooper.WaitForIdle();
             Screen.Show(Help);
 
@@ -104,8 +111,9 @@ namespace AndroidHost
             {
                 if (e.PropertyName == FormsProgressBar.ProgressProperty.PropertyName && (int)progressBar.Progress != progress)
                 {
-                    progress = (int)progressBar.Progress;
-                    Screen.Show($"progress {progress}% {progressBar.ProgressTitle}".TrimEnd());
+                    int shown = progress = (int)progressBar.Progress;
+                    // Shown once the title set with it is in too.
+                    Looper.MainLooper.Post(() => Screen.Show($"progress {shown}% {progressBar.ProgressTitle}".TrimEnd()));
                 }
             };
             SearchBar.PropertyChanged += (s, e) =>
@@ -113,6 +121,7 @@ namespace AndroidHost
                 if (e.PropertyName == SearchView.StationResultsProperty.PropertyName)
                 {
                     ShowResults();
+                    searched.Set();
                 }
             };
             DialogView dialogView = MainPage.FindByName<DialogView>("dialogView");
@@ -132,18 +141,43 @@ namespace AndroidHost
             int space = line.IndexOf(' ');
             string action = space < 0 ? line : line.Substring(0, space);
             string argument = space < 0 ? "" : line.Substring(space + 1).Trim();
+            if (!lifecycle.Started && action != "open" && action != "")
+            {
+                // A stopped app gets no input until the user opens it again.
+                Screen.Show("(the app is in the background: open it first)");
+                return;
+            }
             switch (action)
             {
                 case "":
                     break;
+                case "open":
+                    // The launcher icon: Android restarts the stopped activity and resumes it.
+                    if (!lifecycle.Started)
+                    {
+                        Looper.MainLooper.Send(() =>
+                        {
+                            activity.PerformRestart();
+                            activity.PerformResume();
+                        });
+                    }
+                    break;
                 case "search":
+                    searched.Reset();
                     Looper.MainLooper.Send(() =>
                     {
                         // A tap on the search box focuses it; the keyboard then types the text.
                         Entry entry = SearchBar.Descendants().OfType<Entry>().First();
                         entry.Focus();
+                        if (entry.Text == argument)
+                        {
+                            searched.Set();
+                        }
                         entry.Text = argument;
                     });
+                    // The app searches on a timer of its own, off the main thread: its results
+                    // come a little later (or none, for the same text again).
+                    searched.Wait(5000);
                     break;
                 case "tap":
                     Looper.MainLooper.Send(() => TapChoice(argument));
@@ -171,6 +205,24 @@ namespace AndroidHost
                     break;
                 case "back":
                     Looper.MainLooper.Send(activity.PerformBackPressed);
+                    break;
+                case "touch":
+                    // A press and release on the schedule bar's strip, as the touch screen
+                    // delivers them to its native view.
+                    ScheduleBar scheduleBar = MainPage.FindByName<ScheduleBar>("scheduleBar");
+                    if (argument != "schedule" || !scheduleBar.IsVisible)
+                    {
+                        Screen.Show("(nothing to touch there)");
+                        break;
+                    }
+                    Android.Views.View bar = Platform.GetRenderer(scheduleBar.TouchArea).View;
+                    foreach (var motion in new[] { Android.Views.MotionEventActions.Down, Android.Views.MotionEventActions.Up })
+                    {
+                        Looper.MainLooper.Send(() => bar.DispatchTouchEvent(Android.Views.MotionEvent.Obtain(0, 0, motion, bar.Width / 2f, bar.Height / 2f, 0)));
+                    }
+                    break;
+                case "lowmemory":
+                    Looper.MainLooper.Send(activity.Application.PerformLowMemory);
                     break;
                 case "layers":
                     Looper.MainLooper.Send(() =>
@@ -245,9 +297,11 @@ namespace AndroidHost
         }
 
         /// <summary>
-        /// The texts of the visible elements, in reading order: labels, buttons in brackets,
-        /// entries, and list items numbered. With a clip, only what is within it and within each
-        /// element around it (Android clips children to their parents) shows.
+        /// The texts of the visible elements, in reading order: labels, buttons in brackets (image
+        /// buttons by their icon's name), entries, the map's centre and zoom, and list items
+        /// numbered; a named view of the page shows on one line. With a clip, only what is
+        /// within it and within each element around it (Android clips children to their parents)
+        /// shows.
         /// </summary>
         static IEnumerable<string> Texts(Element element, Rectangle parent, Rectangle? clip)
         {
@@ -268,13 +322,7 @@ namespace AndroidHost
                     }
                 }
             }
-            string own = element switch
-            {
-                Label label => label.FormattedText?.ToString() ?? label.Text,
-                Button button => string.IsNullOrEmpty(button.Text) ? null : "[" + button.Text + "]",
-                Entry entry => "Entry: " + (string.IsNullOrEmpty(entry.Text) ? entry.Placeholder : entry.Text),
-                _ => null,
-            };
+            string own = Own(element);
             if (!string.IsNullOrWhiteSpace(own))
             {
                 yield return own;
@@ -286,7 +334,8 @@ namespace AndroidHost
                 {
                     int index = i;
                     Cell cell = items[index];
-                    string text = string.Join(" ", cell is ViewCell viewCell ? Texts(viewCell.View, Rectangle.Zero, null) : new string[0]);
+                    // A row is tapped as a whole: its buttons are left out.
+                    string text = string.Join(" ", cell is ViewCell viewCell ? Texts(viewCell.View, Rectangle.Zero, null).Where(t => !t.StartsWith("[")) : new string[0]);
                     choices.Add((text, () => list.NotifyRowTapped(index, cell)));
                     yield return $"{choices.Count}) {text}";
                 }
@@ -294,11 +343,41 @@ namespace AndroidHost
             }
             foreach (Element child in ((IElementController)element).LogicalChildren.ToList())
             {
+                if (element.Parent is Page && child.StyleId != null && !(child is ListView))
+                {
+                    string line = string.Join(" | ", Texts(child, bounds, clip));
+                    if (line != "")
+                    {
+                        yield return child.StyleId + ": " + line;
+                    }
+                    continue;
+                }
                 foreach (string text in Texts(child, bounds, clip))
                 {
                     yield return text;
                 }
             }
+        }
+
+        /// <summary>What the element itself shows.</summary>
+        static string Own(Element element)
+        {
+            return element switch
+            {
+                Label label => label.FormattedText?.ToString() ?? label.Text,
+                Button button => string.IsNullOrEmpty(button.Text) ? null : "[" + button.Text + "]",
+                FormsImageButton imageButton => Icon(((Image)imageButton.Content).Source),
+                Entry entry => "Entry: " + (string.IsNullOrEmpty(entry.Text) ? entry.Placeholder : entry.Text),
+                XamarinMapView _ when activity.map?.CameraPosition is Com.Mapbox.Mapboxsdk.Camera.CameraPosition camera
+                    => FormattableString.Invariant($"centre {camera.Target.Latitude:0.####},{camera.Target.Longitude:0.####}, zoom {camera.Zoom:0.#}"),
+                _ => null,
+            };
+        }
+
+        /// <summary>An icon by its name, from its file: "ic_close_grey600_24dp.png" is "[close]".</summary>
+        static string Icon(ImageSource source)
+        {
+            return source is FileImageSource file ? "[" + Regex.Replace(file.File, @"^ic_|_[a-z]+\d*_\d+dp\.png$", "") + "]" : null;
         }
 
         /// <summary>Taps the item numbered N in the last list shown, or the first one (or visible element) showing the text.</summary>
@@ -315,9 +394,9 @@ namespace AndroidHost
             }
             if (tap == null)
             {
-                // A button showing the text, else a label showing it.
-                Element shown = (Element)TopPage.Descendants().OfType<Button>().FirstOrDefault(b => b.IsVisible && string.Equals(b.Text, argument, StringComparison.OrdinalIgnoreCase))
-                    ?? TopPage.Descendants().OfType<Label>().FirstOrDefault(l => l.IsVisible && string.Equals(l.Text, argument, StringComparison.OrdinalIgnoreCase));
+                // A button showing the text (or icon), else a label showing it.
+                Element shown = (Element)TopPage.Descendants().OfType<VisualElement>().FirstOrDefault(b => (b is Button || b is FormsImageButton) && Shown(b) && string.Equals(Own(b), "[" + argument + "]", StringComparison.OrdinalIgnoreCase))
+                    ?? TopPage.Descendants().OfType<Label>().FirstOrDefault(l => Shown(l) && string.Equals(l.Text, argument, StringComparison.OrdinalIgnoreCase));
                 tap = shown != null ? () => Tap(shown) : (Action)null;
             }
             if (tap == null)
@@ -328,9 +407,31 @@ namespace AndroidHost
             tap();
         }
 
+        /// <summary>Whether the element shows: it and the elements around it visible, and within them and the screen.</summary>
+        static bool Shown(VisualElement element)
+        {
+            Size screen = Device.Info.ScaledScreenSize;
+            Rectangle clip = new Rectangle(0, 0, screen.Width, screen.Height), parent = Rectangle.Zero;
+            var around = new List<VisualElement>();
+            for (Element e = element; e is VisualElement visual && !(e is Page); e = e.Parent)
+            {
+                around.Insert(0, visual);
+            }
+            foreach (VisualElement visual in around)
+            {
+                parent = new Rectangle(parent.X + visual.X + visual.TranslationX, parent.Y + visual.Y + visual.TranslationY, visual.Width, visual.Height);
+                clip = clip.Intersect(parent);
+                if (!visual.IsVisible || visual.Opacity == 0 || clip.Width <= 0 || clip.Height <= 0)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
         /// <summary>
         /// A tap on the element goes where the platform takes it: to the native control of its
-        /// renderer, a button's click, an ImageButton's NativeClick or a tap gesture - of the
+        /// renderer (or the renderer's own view), a button's click or a tap gesture - of the
         /// element or, failing that, of the nearest element around it.
         /// </summary>
         static void Tap(Element element)
@@ -338,18 +439,13 @@ namespace AndroidHost
             for (Element e = element; e != null; e = e.Parent)
             {
                 if (e is VisualElement visual && Platform.GetRenderer(visual)?.View is AViewGroup group
-                    && group.ChildCount > 0 && group.GetChildAt(0).PerformClick())
+                    && (group.PerformClick() || group.ChildCount > 0 && group.GetChildAt(0).PerformClick()))
                 {
                     return;
                 }
                 if (e is Button button)
                 {
                     ((IButtonController)button).SendClicked();
-                    return;
-                }
-                if (e is FormsImageButton imageButton)
-                {
-                    imageButton.NativeClick();
                     return;
                 }
                 if (e is FormsView view && view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer gesture)

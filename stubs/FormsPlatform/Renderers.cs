@@ -1,14 +1,16 @@
 // Stands in for Xamarin.Forms.Platform.Android's renderers: ExportRenderer, the renderer base
-// classes (VisualElementRenderer, ViewRenderer, EntryRenderer, AppCompat.FrameRenderer) and
-// ColorExtensions. A renderer is a native view group that follows its element: it is told of the
-// element (OnElementChanged) and its property changes, is laid out where the element is, and
-// takes the element's focus requests.
+// classes (VisualElementRenderer, ViewRenderer, EntryRenderer, BoxRenderer, AppCompat.FrameRenderer)
+// and ColorExtensions. A renderer is a native view group that follows its element: it is told of
+// the element (OnElementChanged) and its property changes, is laid out where the element is,
+// takes the element's focus requests and carries the element's platform effects.
 using System;
 using System.ComponentModel;
 using Android.Content;
 using Android.Widget;
 using Xamarin.Forms.Internals;
 using AView = Android.Views.View;
+
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.BoxView), typeof(Xamarin.Forms.Platform.Android.BoxRenderer))]
 
 namespace Xamarin.Forms
 {
@@ -46,7 +48,7 @@ namespace Xamarin.Forms.Platform.Android
         public TElement NewElement { get; }
     }
 
-    public abstract class VisualElementRenderer<TElement> : global::Android.Views.ViewGroup, IVisualElementRenderer
+    public abstract class VisualElementRenderer<TElement> : global::Android.Views.ViewGroup, IVisualElementRenderer, IEffectControlProvider
         where TElement : VisualElement
     {
         /// <summary>The one element that has the input focus, as Android has one focused view.</summary>
@@ -85,6 +87,21 @@ namespace Xamarin.Forms.Platform.Android
                 element.FocusChangeRequested += OnFocusChangeRequested;
             }
             OnElementChanged(new ElementChangedEventArgs<TElement>(oldElement, element));
+            // The element's effects attach to this renderer now it renders the element.
+            EffectUtilities.RegisterEffectControlProvider(this, oldElement, element);
+        }
+
+        void IEffectControlProvider.RegisterEffect(Effect effect)
+        {
+            if (effect is PlatformEffect platformEffect)
+            {
+                OnRegisterEffect(platformEffect);
+            }
+        }
+
+        protected virtual void OnRegisterEffect(PlatformEffect effect)
+        {
+            effect.SetContainer(this);
         }
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<TElement> e)
@@ -106,6 +123,7 @@ namespace Xamarin.Forms.Platform.Android
                 Element.PropertyChanged -= OnElementPropertyChanged;
                 Element.BatchCommitted -= OnBatchCommitted;
                 Element.FocusChangeRequested -= OnFocusChangeRequested;
+                EffectUtilities.UnregisterEffectControlProvider(this, Element);
             }
             base.Dispose(disposing);
         }
@@ -167,6 +185,12 @@ namespace Xamarin.Forms.Platform.Android
         {
             Control?.Layout(0, 0, r - l, b - t);
         }
+
+        protected override void OnRegisterEffect(PlatformEffect effect)
+        {
+            base.OnRegisterEffect(effect);
+            effect.SetControl(Control);
+        }
     }
 
     public class EntryRenderer : ViewRenderer<Entry, EditText>
@@ -196,6 +220,15 @@ namespace Xamarin.Forms.Platform.Android
             {
                 Control.Text = Element.Text ?? "";
             }
+        }
+    }
+
+    /// <summary>A box is drawn by its renderer alone: it has no native control.</summary>
+    public class BoxRenderer : VisualElementRenderer<BoxView>
+    {
+        public BoxRenderer(Context context)
+            : base(context)
+        {
         }
     }
 

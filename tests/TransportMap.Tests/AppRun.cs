@@ -23,7 +23,10 @@ namespace TransportMap.Tests
         readonly List<string> lines = new List<string>();
         int next;
 
-        public AppRun(string filesDir = null)
+        /// <param name="location">The device's location fix ("lat,lon"); none: location is off.</param>
+        /// <param name="databases">The folder of databases the update server holds; none: an empty one.</param>
+        /// <param name="purchased">The app's purchase registered in its store by StartupHook.</param>
+        public AppRun(string filesDir = null, string location = null, string databases = null, bool purchased = false)
         {
             FilesDir = filesDir ?? Directory.CreateTempSubdirectory("transportmap-app-").FullName;
             var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "AndroidHost.dll"))
@@ -33,14 +36,19 @@ namespace TransportMap.Tests
                 RedirectStandardError = true,
             };
             start.Environment["ANDROID_FILES_DIR"] = FilesDir;
+            start.Environment["ANDROID_LOCATION"] = location;
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            server = new StubServer(port, Path.Combine(FilesDir, "feedback.log"), Directory.CreateTempSubdirectory("transportmap-db-").FullName);
+            server = new StubServer(port, Path.Combine(FilesDir, "feedback.log"), databases ?? Directory.CreateTempSubdirectory("transportmap-db-").FullName);
             server.Start();
             start.Environment["TRANSPORTMAP_UPDATE_URL"] = $"http://127.0.0.1:{port}{StubServer.UPDATE_PATH}";
             start.Environment["TRIPHUB_URL"] = $"http://127.0.0.1:{port}{StubServer.FEEDBACK_PATH}";
+            if (purchased)
+            {
+                start.Environment["DOTNET_STARTUP_HOOKS"] = typeof(StartupHook).Assembly.Location;
+            }
             process = Process.Start(start);
             process.OutputDataReceived += (s, e) => Add(e.Data);
             process.ErrorDataReceived += (s, e) => Add(e.Data);
@@ -75,10 +83,19 @@ namespace TransportMap.Tests
             }
         }
 
+        /// <summary>Waits from the first line shown again (for what may show while the app starts).</summary>
+        public void Rewind()
+        {
+            lock (lines)
+            {
+                next = 0;
+            }
+        }
+
         /// <summary>The line shown after the last one waited for.</summary>
         public string Next() => WaitFor("");
 
-        /// <summary>The open page's lines once they include the text (asked again while the app works).</summary>
+        /// <summary>The open page's lines once one of them includes the text (asked again while the app works).</summary>
         public List<string> PageWith(string text)
         {
             for (int i = 0; ; i++)
@@ -91,7 +108,7 @@ namespace TransportMap.Tests
                 {
                     page.Add(line.Trim());
                 }
-                if (page.Contains(text) || i == 50)
+                if (page.Any(l => l.Contains(text)) || i == 50)
                 {
                     return page;
                 }

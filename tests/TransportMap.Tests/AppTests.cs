@@ -15,6 +15,12 @@ namespace TransportMap.Tests
             }
         }
 
+        /// <summary>The way panel once it shows a way's two stations: "transportWayView: A", from, "B", to, then the lines.</summary>
+        static string[] Way(AppRun app)
+        {
+            return app.PageWith(" | B | ").Single(l => l.StartsWith("transportWayView: ")).Split(" | ");
+        }
+
         [Fact]
         public void StartLoadsTheSampleDatabaseOntoTheMap()
         {
@@ -47,7 +53,7 @@ namespace TransportMap.Tests
 
             app.Send("tap 1");
 
-            Assert.Contains(first.Substring(first.IndexOf(')') + 2), app.PageWith("Schedule"));
+            Assert.Contains($"searchBar: {first.Substring(first.IndexOf(')') + 2)} | ", app.PageWith("scheduleBar: Schedule").Single(l => l.StartsWith("searchBar: ")));
             app.Send("layers");
             Assert.DoesNotContain(": 0 features", app.WaitFor("source s-line-sel:"));
         }
@@ -59,8 +65,8 @@ namespace TransportMap.Tests
 
             TapStations(app, app.TwoStationsOnALine());
 
-            var page = app.PageWith("B");
-            string from = page[page.IndexOf("A") + 1], to = page[page.IndexOf("B") + 1];
+            string[] way = Way(app);
+            string from = way[1], to = way[3];
             Assert.NotEqual(from, to);
             Assert.NotEqual("B", from);
         }
@@ -72,7 +78,7 @@ namespace TransportMap.Tests
             using (var app = new AppRun())
             {
                 TapStations(app, app.TwoStationsOnALine());
-                app.PageWith("B");
+                Way(app);
                 app.Send("fab");
                 app.WaitFor("page: RoutesPage");
                 saved = app.WaitFor("1) From ");
@@ -87,8 +93,8 @@ namespace TransportMap.Tests
                 app.Send("tap 1");
                 app.WaitFor("page: MainPage");
 
-                var page = app.PageWith("B");
-                Assert.Contains($"From {page[page.IndexOf("A") + 1]} To {page[page.IndexOf("B") + 1]}", saved);
+                string[] way = Way(app);
+                Assert.Contains($"From {way[1]} To {way[3]}", saved);
             }
         }
 

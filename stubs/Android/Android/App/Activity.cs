@@ -1,6 +1,7 @@
 // Stands in for Mono.Android's Android.App.Activity and Application: the app's screen and process.
 // The Perform* members (stand-in only) are how the device drives them, calling the On* methods in
-// Android's order; the base On* methods tell the application's registered lifecycle callbacks.
+// Android's order; the base On* methods tell the application's registered lifecycle callbacks, and
+// the application's memory calls its registered component callbacks.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -237,6 +238,31 @@ namespace Android.App
         {
         }
 
+        /// <summary>Tells the registered component callbacks, as Android's Application does.</summary>
+        public virtual void OnTrimMemory(TrimMemory level)
+        {
+            foreach (var callback in ComponentCallbacks().OfType<IComponentCallbacks2>())
+            {
+                callback.OnTrimMemory(level);
+            }
+        }
+
+        public virtual void OnLowMemory()
+        {
+            foreach (var callback in ComponentCallbacks())
+            {
+                callback.OnLowMemory();
+            }
+        }
+
+        static IComponentCallbacks[] ComponentCallbacks()
+        {
+            lock (PackageContext.Instance.ComponentCallbacks)
+            {
+                return PackageContext.Instance.ComponentCallbacks.ToArray();
+            }
+        }
+
         public void RegisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback)
         {
             lock (callbacks)
@@ -276,6 +302,13 @@ namespace Android.App
         public void PerformTerminate()
         {
             OnTerminate();
+        }
+
+        /// <summary>The system runs low on memory while the app is in the foreground.</summary>
+        public void PerformLowMemory()
+        {
+            OnTrimMemory(TrimMemory.RunningCritical);
+            OnLowMemory();
         }
 
         public interface IActivityLifecycleCallbacks : IJavaObject

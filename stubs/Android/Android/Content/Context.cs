@@ -1,5 +1,6 @@
 // Stands in for Mono.Android's Android.Content: Context, ContextWrapper and the app's package
-// context behind them (its resources, shared preferences, system services and started intents).
+// context behind them (its resources, shared preferences, system services, started intents and
+// the component callbacks its application tells of memory pressure).
 using System;
 using System.Collections.Generic;
 using Android.Content.Res;
@@ -11,6 +12,7 @@ namespace Android.Content
     {
         public const string WindowService = "window";
         public const string LocationService = "location";
+        public const string InputMethodService = "input_method";
 
         public abstract Resources Resources { get; }
 
@@ -30,6 +32,15 @@ namespace Android.Content
         public abstract void StartActivity(Intent intent);
 
         public abstract PM.Permission CheckSelfPermission(string permission);
+
+        /// <summary>Registers with the app's application, which calls it on memory pressure.</summary>
+        public void RegisterComponentCallbacks(IComponentCallbacks callback)
+        {
+            lock (PackageContext.Instance.ComponentCallbacks)
+            {
+                PackageContext.Instance.ComponentCallbacks.Add(callback);
+            }
+        }
     }
 
     public class ContextWrapper : Context
@@ -96,6 +107,8 @@ namespace Android.Content
         /// <summary>Permissions the user granted, by name.</summary>
         internal HashSet<string> Granted { get; } = new HashSet<string>();
 
+        internal List<IComponentCallbacks> ComponentCallbacks { get; } = new List<IComponentCallbacks>();
+
         internal Context Application { get; set; }
 
         public override Resources Resources => Package.Resources;
@@ -127,6 +140,7 @@ namespace Android.Content
                     {
                         WindowService => new Views.WindowManager(),
                         LocationService => new Locations.LocationManager(),
+                        InputMethodService => new Views.InputMethods.InputMethodManager(),
                         _ => null,
                     };
                     services[name] = service;

@@ -1,9 +1,18 @@
-// Stands in for Mono.Android's Android.OS: the saved-state bundle, the device's build version and
-// the strict-mode policy.
+// Stands in for Mono.Android's Android.OS: the saved-state bundle, the device's build version,
+// the strict-mode policy and binder tokens.
 namespace Android.OS
 {
     /// <summary>Saved state; the device never saves any, so it is passed as null or empty.</summary>
     public sealed class Bundle : Java.Lang.Object
+    {
+    }
+
+    public interface IBinder : Runtime.IJavaObject
+    {
+    }
+
+    /// <summary>A token naming one window to the system services.</summary>
+    sealed class Binder : Java.Lang.Object, IBinder
     {
     }
 

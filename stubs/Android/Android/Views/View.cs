@@ -1,5 +1,6 @@
 // Stands in for Mono.Android's Android.Views.View and ViewGroup: a view tree kept as data (its
-// children, bounds, visibility, background and elevation); a click is delivered with PerformClick.
+// children, bounds, visibility, background and elevation); a click is delivered with PerformClick,
+// a touch with DispatchTouchEvent.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -51,6 +52,14 @@ namespace Android.Views
 
         public event EventHandler<SystemUiVisibilityChangeEventArgs> SystemUiVisibilityChange;
 
+        /// <summary>The touch listener: a handler that leaves Handled true consumes the event.</summary>
+        public event EventHandler<TouchEventArgs> Touch;
+
+        /// <summary>The token of the window the view is in (its root's); null while not in one.</summary>
+        public OS.IBinder WindowToken => Parent is View parent ? parent.WindowToken : windowToken;
+
+        internal OS.IBinder windowToken;
+
         public void SetBackgroundColor(Graphics.Color color)
         {
             Background = new ColorDrawable(color);
@@ -89,6 +98,27 @@ namespace Android.Views
         {
             Click?.Invoke(this, EventArgs.Empty);
             return Click != null;
+        }
+
+        /// <summary>A touch goes to the view's touch listener; true when it consumed it.</summary>
+        public bool DispatchTouchEvent(MotionEvent e)
+        {
+            var args = new TouchEventArgs(true, e);
+            Touch?.Invoke(this, args);
+            return Touch != null && args.Handled;
+        }
+
+        public class TouchEventArgs : EventArgs
+        {
+            public TouchEventArgs(bool handled, MotionEvent e)
+            {
+                Handled = handled;
+                Event = e;
+            }
+
+            public bool Handled { get; set; }
+
+            public MotionEvent Event { get; }
         }
     }
 

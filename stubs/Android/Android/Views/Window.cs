@@ -26,7 +26,7 @@ namespace Android.Views
             {
                 if (decor == null)
                 {
-                    decor = new FrameLayout(Context);
+                    decor = new FrameLayout(Context) { windowToken = new OS.Binder() };
                     DisplayMetrics metrics = Display.AppMetrics();
                     decor.Layout(0, 0, metrics.WidthPixels, metrics.HeightPixels);
                 }
