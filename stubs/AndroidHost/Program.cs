@@ -30,7 +30,7 @@ namespace AndroidHost
 {
     static class Program
     {
-        const string Help = "actions: search TEXT | tap N|TEXT | fab | menu | map LAT,LON | answer N|TEXT | back | open | touch schedule | lowmemory | layers | page | quit";
+        const string Help = "actions: search TEXT | tap N|TEXT | fab | menu | map LAT,LON | answer N|TEXT | type TEXT | back | open | touch schedule | lowmemory | layers | page | quit";
 
         static MainActivity activity;
 
@@ -129,7 +129,8 @@ namespace AndroidHost
             {
                 if (e.PropertyName == DialogView.MessageProperty.PropertyName && dialogView.Message != null)
                 {
-                    Looper.MainLooper.Post(() => Screen.Show("message: " + string.Join(" | ", Texts(dialogView, Rectangle.Zero, null))));
+                    // Shown once the texts are in: the view puts them in a message later.
+                    Looper.MainLooper.Post(() => Looper.MainLooper.Post(() => Screen.Show("message: " + string.Join(" | ", Texts(dialogView, Rectangle.Zero, null)))));
                 }
             };
             Xamarin.Forms.Application.Current.ModalPushed += (s, e) => Looper.MainLooper.Post(ShowPage);
@@ -202,6 +203,19 @@ namespace AndroidHost
                     {
                         Screen.Show(Screen.Pending.Count == 0 ? "(nothing to answer)" : "(no such choice)");
                     }
+                    break;
+                case "type":
+                    // The keyboard types into the entry or editor that has the focus.
+                    Looper.MainLooper.Send(() =>
+                    {
+                        InputView input = TopPage.Descendants().OfType<InputView>().FirstOrDefault(i => i.IsFocused);
+                        if (input == null)
+                        {
+                            Screen.Show("(nothing has the focus: tap an entry or editor first)");
+                            return;
+                        }
+                        input.Text += argument;
+                    });
                     break;
                 case "back":
                     Looper.MainLooper.Send(activity.PerformBackPressed);
@@ -364,10 +378,12 @@ namespace AndroidHost
         {
             return element switch
             {
+                Label label when Beside<CheckBox>(label) is CheckBox box => (box.IsChecked ? "[x] " : "[ ] ") + label.Text,
                 Label label => label.FormattedText?.ToString() ?? label.Text,
                 Button button => string.IsNullOrEmpty(button.Text) ? null : "[" + button.Text + "]",
                 FormsImageButton imageButton => Icon(((Image)imageButton.Content).Source),
                 Entry entry => "Entry: " + (string.IsNullOrEmpty(entry.Text) ? entry.Placeholder : entry.Text),
+                Editor editor => "Editor: " + (string.IsNullOrEmpty(editor.Text) ? editor.Placeholder : editor.Text),
                 XamarinMapView _ when activity.map?.CameraPosition is Com.Mapbox.Mapboxsdk.Camera.CameraPosition camera
                     => FormattableString.Invariant($"centre {camera.Target.Latitude:0.####},{camera.Target.Longitude:0.####}, zoom {camera.Zoom:0.#}"),
                 _ => null,
@@ -394,10 +410,12 @@ namespace AndroidHost
             }
             if (tap == null)
             {
-                // A button showing the text (or icon), else a label showing it.
+                // A button showing the text (or icon), else an entry or editor showing it (its text,
+                // or its placeholder while empty), else a label showing it (a check box's label: the box).
                 Element shown = (Element)TopPage.Descendants().OfType<VisualElement>().FirstOrDefault(b => (b is Button || b is FormsImageButton) && Shown(b) && string.Equals(Own(b), "[" + argument + "]", StringComparison.OrdinalIgnoreCase))
+                    ?? (Element)TopPage.Descendants().OfType<InputView>().FirstOrDefault(i => Shown(i) && string.Equals(string.IsNullOrEmpty(i.Text) ? i.Placeholder : i.Text, argument, StringComparison.OrdinalIgnoreCase))
                     ?? TopPage.Descendants().OfType<Label>().FirstOrDefault(l => Shown(l) && string.Equals(l.Text, argument, StringComparison.OrdinalIgnoreCase));
-                tap = shown != null ? () => Tap(shown) : (Action)null;
+                tap = shown != null ? () => Tap(shown is Label ? Beside<CheckBox>(shown) ?? shown : shown) : (Action)null;
             }
             if (tap == null)
             {
@@ -429,10 +447,17 @@ namespace AndroidHost
             return true;
         }
 
+        /// <summary>The first view of type T in the same row of the grid the element is in (a check box and its label).</summary>
+        static T Beside<T>(Element element) where T : FormsView
+        {
+            return element.Parent is Grid grid ? grid.Children.OfType<T>().FirstOrDefault(v => v != element && Grid.GetRow(v) == Grid.GetRow(element)) : null;
+        }
+
         /// <summary>
         /// A tap on the element goes where the platform takes it: to the native control of its
-        /// renderer (or the renderer's own view), a button's click or a tap gesture - of the
-        /// element or, failing that, of the nearest element around it.
+        /// renderer (or the renderer's own view), a button's click, a check box (ticked or
+        /// unticked, as its renderer does it), an entry or editor (focused) or a tap gesture - of
+        /// the element or, failing that, of the nearest element around it.
         /// </summary>
         static void Tap(Element element)
         {
@@ -446,6 +471,16 @@ namespace AndroidHost
                 if (e is Button button)
                 {
                     ((IButtonController)button).SendClicked();
+                    return;
+                }
+                if (e is CheckBox box)
+                {
+                    box.SetValueFromRenderer(CheckBox.IsCheckedProperty, !box.IsChecked);
+                    return;
+                }
+                if (e is InputView input)
+                {
+                    input.Focus();
                     return;
                 }
                 if (e is FormsView view && view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer gesture)

@@ -158,6 +158,7 @@ namespace Xamarin.Forms
                 {
                     Label label => (label.FormattedText?.ToString() ?? label.Text, label.FontSize),
                     Entry entry => (string.IsNullOrEmpty(entry.Text) ? entry.Placeholder : entry.Text, entry.FontSize),
+                    Editor editor => (string.IsNullOrEmpty(editor.Text) ? editor.Placeholder : editor.Text, editor.FontSize),
                     Button button => (button.Text, button.FontSize),
                     _ => (null, 0d),
                 };

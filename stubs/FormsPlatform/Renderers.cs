@@ -1,5 +1,5 @@
 // Stands in for Xamarin.Forms.Platform.Android's renderers: ExportRenderer, the renderer base
-// classes (VisualElementRenderer, ViewRenderer, EntryRenderer, BoxRenderer, AppCompat.FrameRenderer)
+// classes (VisualElementRenderer, ViewRenderer, EntryRenderer, EditorRenderer, BoxRenderer, AppCompat.FrameRenderer)
 // and ColorExtensions. A renderer is a native view group that follows its element: it is told of
 // the element (OnElementChanged) and its property changes, is laid out where the element is,
 // takes the element's focus requests and carries the element's platform effects.
@@ -11,6 +11,7 @@ using Xamarin.Forms.Internals;
 using AView = Android.Views.View;
 
 [assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.BoxView), typeof(Xamarin.Forms.Platform.Android.BoxRenderer))]
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.Editor), typeof(Xamarin.Forms.Platform.Android.EditorRenderer))]
 
 namespace Xamarin.Forms
 {
@@ -220,6 +221,15 @@ namespace Xamarin.Forms.Platform.Android
             {
                 Control.Text = Element.Text ?? "";
             }
+        }
+    }
+
+    /// <summary>An editor's renderer takes the focus for it; its text stays the element's.</summary>
+    public class EditorRenderer : VisualElementRenderer<Editor>
+    {
+        public EditorRenderer(Context context)
+            : base(context)
+        {
         }
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -126,6 +127,28 @@ namespace TransportMap.Tests
             app.WaitFor("? Menu");
 
             Assert.Equal("1) Unlock the app", app.Next().Trim());
+        }
+
+        [Fact]
+        public void FeedbackFormFilledOnItsPageReachesTheServerAndThePageCloses()
+        {
+            using var app = new AppRun();
+            app.Send("menu");
+            app.WaitFor("? Menu");
+            app.Send("answer Send feedback");
+            app.WaitFor("message: Do you like the app?");
+            app.Send("tap No");
+            app.WaitFor("message: ");
+            app.Send("tap Yes");
+            app.WaitFor("page: FeedbackPage");
+
+            app.Send("tap The map");
+            app.Send("tap Type here");
+            app.Send("type night buses");
+            app.Send("tap Send");
+
+            app.WaitFor("page: MainPage");
+            Assert.EndsWith("\"feedback\":[\"feedback_form_nw_map\",\"need:night buses\"]}", File.ReadAllLines(Path.Combine(app.FilesDir, "feedback.log")).Single());
         }
     }
 }
