@@ -17,6 +17,7 @@ using TransportMap.Map;
 using TransportMap.Model;
 using TransportMap.Scripting;
 using TransportMap.Utils;
+using TransportMap.Utils.Unicode;
 using TransportMap.View;
 using Xamarin.Forms;
 
@@ -450,11 +451,11 @@ namespace TransportMap
                         else
                         {
                             List<TransportLine> lines = await App.Database.GetLinesAsync();
-                            LineSearchResults = (from x in lines.FindAll((TransportLine x) => x.SimplifiedName.IndexOf(searchText.ToUpper()) >= 0)
+                            LineSearchResults = (from x in lines.FindAll((TransportLine x) => x.SimplifiedName.IndexOf(searchText.Translit().ToUpper()) >= 0)
                                                  orderby x.TypeOrder, x.Name.Length, x.Name
                                                  select x).ToList();
                             List<TransportStation> stations = await App.Database.GetMainStationsAsync();
-                            StationSearchResults = (from x in (from x in stations.FindAll((TransportStation x) => x.SimplifiedName.IndexOf(searchText.ToUpper()) >= 0)
+                            StationSearchResults = (from x in (from x in stations.FindAll((TransportStation x) => x.SimplifiedName.IndexOf(searchText.Translit().ToUpper()) >= 0)
                                                                select x).DistinctBy((TransportStation x) => x.Name)
                                                     orderby x.Name
                                                     select x).ToList();

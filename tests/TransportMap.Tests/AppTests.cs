@@ -46,6 +46,16 @@ namespace TransportMap.Tests
         }
 
         [Fact]
+        public void SearchWithPolishLettersFindsTheStation()
+        {
+            using var app = new AppRun();
+
+            app.Send("search świdn");
+
+            Assert.Equal("stations: 1) Świdnicka", app.WaitFor("stations: "));
+        }
+
+        [Fact]
         public void TappingAFoundLineSelectsItOnTheMap()
         {
             using var app = new AppRun();
