@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Android.Host;
@@ -34,8 +35,6 @@ namespace AndroidHost
 
         static MainActivity activity;
 
-        static readonly Lifecycle lifecycle = new Lifecycle();
-
         /// <summary>The last numbered list shown: what "tap N" taps.</summary>
         static readonly List<(string text, Action tap)> choices = new List<(string, Action)>();
 
@@ -54,13 +53,14 @@ namespace AndroidHost
             {
                 var application = new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
                 application.PerformCreate();
-                application.RegisterActivityLifecycleCallbacks(lifecycle);
             });
             // As Android launches an activity: create, start and resume in one message of the
             // main thread, so nothing posted meanwhile (the map coming ready) runs in between.
             Looper.MainLooper.Send(() =>
             {
-                activity = new MainActivity();
+                // The activity the app marks as its launcher.
+                Type launcher = typeof(MainApplication).Assembly.GetTypes().First(t => t.GetCustomAttribute<Android.App.ActivityAttribute>()?.MainLauncher == true);
+                activity = (MainActivity)Activator.CreateInstance(launcher);
                 activity.PerformCreate(null);
                 Watch();
                 activity.PerformStart();
@@ -83,11 +83,11 @@ namespace AndroidHost
                 Looper.MainLooper.WaitForIdle();
             }
 
-            if (lifecycle.Resumed)
+            if (activity.Resumed)
             {
                 Looper.MainLooper.Send(activity.PerformPause);
             }
-            if (lifecycle.Started)
+            if (activity.Started)
             {
                 Looper.MainLooper.Send(activity.PerformStop);
             }
@@ -142,7 +142,7 @@ namespace AndroidHost
             int space = line.IndexOf(' ');
             string action = space < 0 ? line : line.Substring(0, space);
             string argument = space < 0 ? "" : line.Substring(space + 1).Trim();
-            if (!lifecycle.Started && action != "open" && action != "")
+            if (!activity.Started && action != "open" && action != "")
             {
                 // A stopped app gets no input until the user opens it again.
                 Screen.Show("(the app is in the background: open it first)");
@@ -154,7 +154,7 @@ namespace AndroidHost
                     break;
                 case "open":
                     // The launcher icon: Android restarts the stopped activity and resumes it.
-                    if (!lifecycle.Started)
+                    if (!activity.Started)
                     {
                         Looper.MainLooper.Send(() =>
                         {
@@ -320,21 +320,9 @@ namespace AndroidHost
         static IEnumerable<string> Texts(Element element, Rectangle parent, Rectangle? clip)
         {
             Rectangle bounds = parent;
-            if (element is VisualElement visual)
+            if (element is VisualElement visual && !Place(visual, ref bounds, ref clip))
             {
-                bounds = new Rectangle(parent.X + visual.X + visual.TranslationX, parent.Y + visual.Y + visual.TranslationY, visual.Width, visual.Height);
-                if (!visual.IsVisible || visual.Opacity == 0)
-                {
-                    yield break;
-                }
-                if (clip != null && !(element is Page))
-                {
-                    clip = clip.Value.Intersect(bounds);
-                    if (clip.Value.Width <= 0 || clip.Value.Height <= 0)
-                    {
-                        yield break;
-                    }
-                }
+                yield break;
             }
             string own = Own(element);
             if (!string.IsNullOrWhiteSpace(own))
@@ -429,7 +417,8 @@ namespace AndroidHost
         static bool Shown(VisualElement element)
         {
             Size screen = Device.Info.ScaledScreenSize;
-            Rectangle clip = new Rectangle(0, 0, screen.Width, screen.Height), parent = Rectangle.Zero;
+            Rectangle? clip = new Rectangle(0, 0, screen.Width, screen.Height);
+            Rectangle parent = Rectangle.Zero;
             var around = new List<VisualElement>();
             for (Element e = element; e is VisualElement visual && !(e is Page); e = e.Parent)
             {
@@ -437,12 +426,29 @@ namespace AndroidHost
             }
             foreach (VisualElement visual in around)
             {
-                parent = new Rectangle(parent.X + visual.X + visual.TranslationX, parent.Y + visual.Y + visual.TranslationY, visual.Width, visual.Height);
-                clip = clip.Intersect(parent);
-                if (!visual.IsVisible || visual.Opacity == 0 || clip.Width <= 0 || clip.Height <= 0)
+                if (!Place(visual, ref parent, ref clip))
                 {
                     return false;
                 }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Moves the bounds (the parent's) to the element's and narrows the clip (if any, and not
+        /// for a page) to them; false when the element is hidden or clipped away.
+        /// </summary>
+        static bool Place(VisualElement visual, ref Rectangle bounds, ref Rectangle? clip)
+        {
+            bounds = new Rectangle(bounds.X + visual.X + visual.TranslationX, bounds.Y + visual.Y + visual.TranslationY, visual.Width, visual.Height);
+            if (!visual.IsVisible || visual.Opacity == 0)
+            {
+                return false;
+            }
+            if (clip != null && !(visual is Page))
+            {
+                clip = clip.Value.Intersect(bounds);
+                return clip.Value.Width > 0 && clip.Value.Height > 0;
             }
             return true;
         }
@@ -489,34 +495,6 @@ namespace AndroidHost
                     return;
                 }
             }
-        }
-        }
-
-    /// <summary>Whether the activity is started and resumed, as the application hears it.</summary>
-    sealed class Lifecycle : Java.Lang.Object, Android.App.Application.IActivityLifecycleCallbacks
-    {
-        public bool Started { get; private set; }
-
-        public bool Resumed { get; private set; }
-
-        public void OnActivityCreated(Android.App.Activity activity, Bundle savedInstanceState)
-        {
-        }
-
-        public void OnActivityStarted(Android.App.Activity activity) => Started = true;
-
-        public void OnActivityResumed(Android.App.Activity activity) => Resumed = true;
-
-        public void OnActivityPaused(Android.App.Activity activity) => Resumed = false;
-
-        public void OnActivityStopped(Android.App.Activity activity) => Started = false;
-
-        public void OnActivitySaveInstanceState(Android.App.Activity activity, Bundle outState)
-        {
-        }
-
-        public void OnActivityDestroyed(Android.App.Activity activity)
-        {
         }
     }
 }

@@ -24,10 +24,6 @@ namespace Xamarin.Forms
 {
     public static class Forms
     {
-        public static Context Context { get; private set; }
-
-        public static bool IsInitialized { get; private set; }
-
         public static void SetFlags(params string[] flags)
         {
             Device.SetFlags(flags);
@@ -35,7 +31,6 @@ namespace Xamarin.Forms
 
         public static void Init(Context activity, Bundle bundle)
         {
-            Context = activity;
             Device.PlatformServices = new AndroidPlatformServices(activity);
             Device.Info = new AndroidDeviceInfo(activity.Resources.DisplayMetrics);
             Device.SetIdiom(TargetIdiom.Phone);
@@ -44,7 +39,6 @@ namespace Xamarin.Forms
             // Registers the [assembly: ExportRenderer] attributes of the loaded assemblies, and
             // with them their ExportEffect and Dependency attributes.
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
-            IsInitialized = true;
         }
 
         sealed class AndroidPlatformServices : IPlatformServices

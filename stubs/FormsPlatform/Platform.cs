@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Android.App;
 using Android.Content;
 using Android.OS;
 using Xamarin.Forms.Internals;
@@ -161,24 +162,12 @@ namespace Xamarin.Forms.Platform.Android
 
         void OnDescendantAdded(object sender, ElementEventArgs e)
         {
-            RunOnMainThread(() => Attach(e.Element));
+            ((Activity)context).RunOnUiThread(() => Attach(e.Element));
         }
 
         void OnDescendantRemoved(object sender, ElementEventArgs e)
         {
-            RunOnMainThread(() => Detach(e.Element));
-        }
-
-        static void RunOnMainThread(Action action)
-        {
-            if (Looper.MainLooper.IsCurrentThread)
-            {
-                action();
-            }
-            else
-            {
-                Looper.MainLooper.Post(action);
-            }
+            ((Activity)context).RunOnUiThread(() => Detach(e.Element));
         }
 
         void Attach(Element element)

@@ -52,22 +52,15 @@ namespace Com.Mapbox.Mapboxsdk.Camera
     public class CameraUpdate
     {
         readonly Func<MapboxMap, CameraPosition> position;
-        readonly string text;
 
-        internal CameraUpdate(Func<MapboxMap, CameraPosition> position, string text)
+        internal CameraUpdate(Func<MapboxMap, CameraPosition> position)
         {
             this.position = position;
-            this.text = text;
         }
 
         internal CameraPosition GetCameraPosition(MapboxMap map)
         {
             return position(map);
-        }
-
-        public override string ToString()
-        {
-            return text;
         }
     }
 
@@ -76,12 +69,12 @@ namespace Com.Mapbox.Mapboxsdk.Camera
         public static CameraUpdate NewCameraPosition(CameraPosition cameraPosition)
         {
             return new CameraUpdate(map => new CameraPosition(cameraPosition.Target ?? map.CameraPosition.Target,
-                cameraPosition.Zoom >= 0 ? cameraPosition.Zoom : map.CameraPosition.Zoom), "to " + cameraPosition);
+                cameraPosition.Zoom >= 0 ? cameraPosition.Zoom : map.CameraPosition.Zoom));
         }
 
         public static CameraUpdate ZoomTo(double zoom)
         {
-            return new CameraUpdate(map => new CameraPosition(map.CameraPosition.Target, zoom), "zoom to " + zoom.ToString(CultureInfo.InvariantCulture));
+            return new CameraUpdate(map => new CameraPosition(map.CameraPosition.Target, zoom));
         }
 
         /// <summary>Centres the bounds and takes the largest zoom that shows them inside the padding.</summary>
@@ -94,7 +87,7 @@ namespace Com.Mapbox.Mapboxsdk.Camera
                 double scale = Math.Min((map.Projection.Width - 2 * padding) / (east - west), (map.Projection.Height - 2 * padding) / (south - north));
                 LatLng center = new LatLng(WebMercator.Latitude((north + south) / 2), WebMercator.Longitude((west + east) / 2));
                 return new CameraPosition(center, Math.Log(scale / (WebMercator.TileSize * map.Projection.Density), 2));
-            }, "to bounds " + bounds + " padding " + padding);
+            });
         }
     }
 }

@@ -8,19 +8,10 @@ namespace Com.Mapbox.Mapboxsdk
     {
         static Mapbox instance;
 
-        Mapbox(Context context, string accessToken)
-        {
-            Context = context;
-            AccessToken = accessToken;
-        }
-
-        internal Context Context { get; }
-
-        internal string AccessToken { get; }
-
+        /// <summary>No tile or style is fetched here, so the token is not kept.</summary>
         public static Mapbox GetInstance(Context context, string accessToken)
         {
-            return instance ?? (instance = new Mapbox(context.ApplicationContext, accessToken));
+            return instance ?? (instance = new Mapbox());
         }
     }
 }
@@ -35,11 +26,10 @@ namespace Com.Mapbox.Android.Telemetry
             Disabled,
         }
 
-        internal static State Current { get; private set; } = State.Enabled;
-
+        /// <summary>Nothing is sent here, so the state is only given back.</summary>
         public static State UpdateTelemetryState(State state)
         {
-            return Current = state;
+            return state;
         }
     }
 }

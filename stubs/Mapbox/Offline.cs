@@ -11,7 +11,6 @@ namespace Com.Mapbox.Mapboxsdk.Offline
     public class OfflineManager
     {
         static OfflineManager instance;
-        long nextId = 1;
 
         public interface ICreateOfflineRegionCallback
         {
@@ -27,7 +26,7 @@ namespace Com.Mapbox.Mapboxsdk.Offline
 
         public void CreateOfflineRegion(OfflineTilePyramidRegionDefinition definition, byte[] metadata, ICreateOfflineRegionCallback callback)
         {
-            var region = new OfflineRegion(nextId++, definition, metadata);
+            var region = new OfflineRegion(definition);
             Looper.MainLooper.Post(() => callback.OnCreate(region));
         }
     }
@@ -36,18 +35,14 @@ namespace Com.Mapbox.Mapboxsdk.Offline
     {
         public OfflineTilePyramidRegionDefinition(string styleURL, LatLngBounds bounds, double minZoom, double maxZoom, float pixelRatio)
         {
-            StyleURL = styleURL;
             Bounds = bounds;
             MinZoom = minZoom;
             MaxZoom = maxZoom;
-            PixelRatio = pixelRatio;
         }
 
-        internal string StyleURL { get; }
         internal LatLngBounds Bounds { get; }
         internal double MinZoom { get; }
         internal double MaxZoom { get; }
-        internal float PixelRatio { get; }
 
         /// <summary>The tiles of each whole zoom level from the floor of MinZoom to the ceiling of MaxZoom.</summary>
         internal long TileCount(int zoom) => WebMercator.TileCount(Bounds, zoom);
@@ -59,22 +54,21 @@ namespace Com.Mapbox.Mapboxsdk.Offline
         public const int StateActive = 1;
 
         readonly OfflineTilePyramidRegionDefinition definition;
+        readonly long required;
         IOfflineRegionObserver observer;
         int state = StateInactive;
         int nextZoom;
         long completed;
 
-        internal OfflineRegion(long id, OfflineTilePyramidRegionDefinition definition, byte[] metadata)
+        internal OfflineRegion(OfflineTilePyramidRegionDefinition definition)
         {
-            Id = id;
             this.definition = definition;
-            Metadata = metadata;
             nextZoom = (int)Math.Floor(definition.MinZoom);
+            for (int zoom = nextZoom; zoom <= (int)Math.Ceiling(definition.MaxZoom); zoom++)
+            {
+                required += definition.TileCount(zoom);
+            }
         }
-
-        internal long Id { get; }
-
-        internal byte[] Metadata { get; }
 
         public interface IOfflineRegionObserver
         {
@@ -109,11 +103,6 @@ namespace Com.Mapbox.Mapboxsdk.Offline
                 return;
             }
             completed += definition.TileCount(nextZoom++);
-            long required = 0;
-            for (int zoom = (int)Math.Floor(definition.MinZoom); zoom <= maxZoom; zoom++)
-            {
-                required += definition.TileCount(zoom);
-            }
             observer?.OnStatusChanged(new OfflineRegionStatus(state, completed, required));
             Looper.MainLooper.Post(Step);
         }

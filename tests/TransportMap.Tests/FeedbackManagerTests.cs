@@ -14,7 +14,7 @@ namespace TransportMap.Tests
 {
     public class FeedbackManagerTests
     {
-        static int FreePort()
+        internal static int FreePort()
         {
             var l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();

@@ -10,9 +10,8 @@ namespace TransportMap.Tests
         {
             var station = new TransportStation { Name = "Zażółć Gęślą Jaźń, ŁÓDŹ" };
 
-            // The search compares SimplifiedName with the typed text in upper case.
+            // The search compares SimplifiedName with the typed text, transliterated, in upper case.
             Assert.Equal("ZAZOLC GESLA JAZN, LODZ", station.SimplifiedName);
-            Assert.True(station.SimplifiedName.IndexOf("gesla jazn".ToUpper()) >= 0);
         }
     }
 }

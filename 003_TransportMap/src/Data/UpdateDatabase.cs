@@ -17,12 +17,12 @@ namespace TransportMap.Data
         /// The server address comes from TRANSPORTMAP_UPDATE_URL when it is set, so runs and tests can
         /// point it at this machine.
         /// </summary>
-        static string VERSION_CHECK_URL => (Environment.GetEnvironmentVariable("TRANSPORTMAP_UPDATE_URL") ?? "https://transportmap.example/api/tr_update.php") + "?id={0}";
+        static readonly string VERSION_CHECK_URL = (Environment.GetEnvironmentVariable("TRANSPORTMAP_UPDATE_URL") ?? "https://transportmap.example/api/tr_update.php") + "?id={0}";
         /// <summary>
         /// {0} is the app id and {1} is the seed from GetSeed.
         /// </summary>
-        static string UPDATE_URL => VERSION_CHECK_URL + "&seed={1}";
-        static string UPDATE_URL_DEBUG => UPDATE_URL + "&debug=1";
+        static readonly string UPDATE_URL = VERSION_CHECK_URL + "&seed={1}";
+        static readonly string UPDATE_URL_DEBUG = UPDATE_URL + "&debug=1";
 
         /// <summary>
         /// Download a new version of the map from the server

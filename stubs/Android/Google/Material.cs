@@ -1,6 +1,6 @@
 // Stands in for Xamarin.Google.Android.Material: Snackbar and FloatingActionButton. A snackbar
 // with an action is asked on the device's screen (one at a time: a new one takes the old one's
-// place) and goes away after its duration; one without an action is shown as a line.
+// place) and goes away after its duration.
 using System;
 using Android.Content;
 using Android.Content.Res;
@@ -14,8 +14,6 @@ namespace Google.Android.Material.Snackbar
     public class Snackbar : Java.Lang.Object
     {
         public const int LengthIndefinite = -2;
-        public const int LengthShort = -1;
-        public const int LengthLong = 0;
 
         static Question current;
 
@@ -57,11 +55,6 @@ namespace Google.Android.Material.Snackbar
                 Screen.Dismiss(current);
                 current = null;
             }
-            if (action == null)
-            {
-                Screen.Show("Snackbar: " + text);
-                return;
-            }
             Question question = null;
             question = Screen.Ask("Snackbar", text, new[] { actionText }, choice =>
             {
@@ -72,8 +65,7 @@ namespace Google.Android.Material.Snackbar
                 action(View);
             });
             current = question;
-            int millis = duration == LengthShort ? 1500 : duration == LengthLong ? 2750 : duration;
-            if (millis > 0)
+            if (duration > 0)
             {
                 Looper.MainLooper.PostDelayed(() =>
                 {
@@ -82,7 +74,7 @@ namespace Google.Android.Material.Snackbar
                     {
                         current = null;
                     }
-                }, millis);
+                }, duration);
             }
         }
     }

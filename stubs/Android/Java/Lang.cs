@@ -37,11 +37,6 @@ namespace Java.Lang
             this.value = value;
         }
 
-        public float FloatValue()
-        {
-            return value;
-        }
-
         public static implicit operator Float(float value)
         {
             return new Float(value);
@@ -78,13 +73,6 @@ namespace Java.Interop
         public ExportAttribute()
         {
         }
-
-        public ExportAttribute(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; }
     }
 }
 

@@ -1,8 +1,7 @@
-// Stands in for Mono.Android's Org.Json.JSONObject: name/value pairs written as Android's
-// JSONObject writes them (compact, '/' escaped).
+// Stands in for Mono.Android's Org.Json.JSONObject: name/value pairs written as compact JSON.
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
+using System.Text.Json;
 
 namespace Org.Json
 {
@@ -27,30 +26,7 @@ namespace Org.Json
 
         static string Quote(string text)
         {
-            var sb = new StringBuilder("\"");
-            foreach (char c in text)
-            {
-                switch (c)
-                {
-                    case '"': case '\\': case '/': sb.Append('\\').Append(c); break;
-                    case '\t': sb.Append("\\t"); break;
-                    case '\b': sb.Append("\\b"); break;
-                    case '\n': sb.Append("\\n"); break;
-                    case '\r': sb.Append("\\r"); break;
-                    case '\f': sb.Append("\\f"); break;
-                    default:
-                        if (c <= 0x1F)
-                        {
-                            sb.Append("\\u").Append(((int)c).ToString("x4"));
-                        }
-                        else
-                        {
-                            sb.Append(c);
-                        }
-                        break;
-                }
-            }
-            return sb.Append('"').ToString();
+            return JsonSerializer.Serialize(text);
         }
     }
 }

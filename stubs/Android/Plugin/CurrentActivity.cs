@@ -21,11 +21,8 @@ namespace Plugin.CurrentActivity
         {
             public Activity Activity { get; set; }
 
-            public Application Application { get; private set; }
-
             public void Init(Application application)
             {
-                Application = application;
             }
 
             public void Init(Activity activity, Bundle bundle)

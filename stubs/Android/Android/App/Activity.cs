@@ -29,7 +29,11 @@ namespace Android.App
 
         public IWindowManager WindowManager => (IWindowManager)GetSystemService(WindowService);
 
-        bool resumed;
+        /// <summary>Stand-in only: between start and stop.</summary>
+        public bool Started { get; private set; }
+
+        /// <summary>Stand-in only: between resume and pause.</summary>
+        public bool Resumed { get; private set; }
 
         public void SetContentView(View view)
         {
@@ -61,7 +65,7 @@ namespace Android.App
         {
             Looper.MainLooper.Post(() =>
             {
-                if (resumed)
+                if (Resumed)
                 {
                     PerformPause();
                 }
@@ -171,28 +175,30 @@ namespace Android.App
         public void PerformStart()
         {
             OnStart();
+            Started = true;
         }
 
         public void PerformRestart()
         {
             OnRestart();
-            OnStart();
+            PerformStart();
         }
 
         public void PerformResume()
         {
             OnResume();
-            resumed = true;
+            Resumed = true;
         }
 
         public void PerformPause()
         {
-            resumed = false;
+            Resumed = false;
             OnPause();
         }
 
         public void PerformStop()
         {
+            Started = false;
             OnStop();
         }
 
@@ -297,11 +303,6 @@ namespace Android.App
         public void PerformCreate()
         {
             OnCreate();
-        }
-
-        public void PerformTerminate()
-        {
-            OnTerminate();
         }
 
         /// <summary>The system runs low on memory while the app is in the foreground.</summary>

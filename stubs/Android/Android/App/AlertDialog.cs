@@ -7,20 +7,16 @@ using Android.Host;
 
 namespace Android.App
 {
-    public class AlertDialog : Java.Lang.Object, IDialogInterface
+    public class AlertDialog : Java.Lang.Object
     {
         public const int ButtonPositive = -1;
         public const int ButtonNegative = -2;
-        public const int ButtonNeutral = -3;
 
-        readonly string title;
         readonly string message;
         readonly List<(int which, string text, EventHandler<DialogClickEventArgs> handler)> buttons;
-        Question question;
 
-        AlertDialog(string title, string message, List<(int, string, EventHandler<DialogClickEventArgs>)> buttons)
+        AlertDialog(string message, List<(int, string, EventHandler<DialogClickEventArgs>)> buttons)
         {
-            this.title = title;
             this.message = message;
             this.buttons = buttons;
         }
@@ -28,36 +24,19 @@ namespace Android.App
         public void Show()
         {
             var choices = buttons.ConvertAll(b => b.text).ToArray();
-            question = Screen.Ask(title, message, choices, choice =>
+            Screen.Ask(null, message, choices, choice =>
             {
-                question = null;
                 buttons[choice].handler?.Invoke(this, new DialogClickEventArgs(buttons[choice].which));
             });
-        }
-
-        public void Dismiss()
-        {
-            if (question != null)
-            {
-                Screen.Dismiss(question);
-                question = null;
-            }
         }
 
         public class Builder : Java.Lang.Object
         {
             readonly List<(int, string, EventHandler<DialogClickEventArgs>)> buttons = new List<(int, string, EventHandler<DialogClickEventArgs>)>();
-            string title;
             string message;
 
             public Builder(Context context)
             {
-            }
-
-            public Builder SetTitle(string title)
-            {
-                this.title = title;
-                return this;
             }
 
             public Builder SetMessage(string message)
@@ -87,7 +66,7 @@ namespace Android.App
 
             public AlertDialog Create()
             {
-                return new AlertDialog(title, message, new List<(int, string, EventHandler<DialogClickEventArgs>)>(buttons));
+                return new AlertDialog(message, new List<(int, string, EventHandler<DialogClickEventArgs>)>(buttons));
             }
 
             public AlertDialog Show()

@@ -50,12 +50,7 @@ namespace Android.Content
             BaseContext = @base;
         }
 
-        public Context BaseContext { get; private set; }
-
-        protected void AttachBaseContext(Context @base)
-        {
-            BaseContext = @base;
-        }
+        public Context BaseContext { get; }
 
         public override Resources Resources => BaseContext.Resources;
 
@@ -196,11 +191,6 @@ namespace Android.Content
         RunningCritical = 15,
         RunningLow = 10,
         RunningModerate = 5,
-    }
-
-    public interface IDialogInterface : Runtime.IJavaObject
-    {
-        void Dismiss();
     }
 
     public class DialogClickEventArgs : EventArgs

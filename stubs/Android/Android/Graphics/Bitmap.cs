@@ -1,18 +1,14 @@
 // Stands in for Mono.Android's Android.Graphics Bitmap, BitmapFactory, Canvas and Paint: a bitmap
-// is its size and the drawing calls made on it, kept as data; text is measured as a monospaced
-// font whose every character advances 0.6 of the text size.
+// is its size (nothing is painted); text is measured as a monospaced font whose every character
+// advances 0.6 of the text size.
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using Android.Content.Res;
 
 namespace Android.Graphics
 {
     public sealed class Bitmap : Java.Lang.Object
     {
-        readonly List<string> calls = new List<string>();
-
         Bitmap(int width, int height, Config config)
         {
             if (width <= 0 || height <= 0)
@@ -31,14 +27,6 @@ namespace Android.Graphics
         public Config BitmapConfig { get; }
 
         public int ByteCount => Width * Height * BitmapConfig.BytesPerPixel;
-
-        /// <summary>Stand-in only: the drawing calls made on the bitmap, in order.</summary>
-        public IReadOnlyList<string> Calls => calls;
-
-        internal void Record(string call)
-        {
-            calls.Add(call);
-        }
 
         public static Bitmap CreateBitmap(int width, int height, Config config)
         {
@@ -61,8 +49,8 @@ namespace Android.Graphics
     public static class BitmapFactory
     {
         /// <summary>
-        /// Decodes a PNG drawable's size from its header, scaled from its folder's density to the
-        /// screen's as Android does (a drawable without a density qualifier is 160 dpi).
+        /// Decodes a PNG drawable's size from its header, scaled to the screen's density as Android
+        /// does (the app's drawables have no density qualifier: 160 dpi).
         /// </summary>
         public static Bitmap DecodeResource(Resources res, int id)
         {
@@ -74,15 +62,8 @@ namespace Android.Graphics
             }
             int width = (header[16] << 24) | (header[17] << 16) | (header[18] << 8) | header[19];
             int height = (header[20] << 24) | (header[21] << 16) | (header[22] << 8) | header[23];
-            string folder = Path.GetFileName(Path.GetDirectoryName(file));
-            float scale = folder.Contains("-nodpi") ? 1f : res.DisplayMetrics.Density * 160f / FolderDpi(folder);
+            float scale = res.DisplayMetrics.Density;
             return Bitmap.CreateBitmap((int)(width * scale + 0.5f), (int)(height * scale + 0.5f), Bitmap.Config.Argb8888);
-        }
-
-        static float FolderDpi(string folder)
-        {
-            var dpis = new Dictionary<string, float> { ["ldpi"] = 120, ["mdpi"] = 160, ["hdpi"] = 240, ["xhdpi"] = 320, ["xxhdpi"] = 480, ["xxxhdpi"] = 640 };
-            return folder.Split('-').Skip(1).Where(dpis.ContainsKey).Select(q => dpis[q]).DefaultIfEmpty(160).First();
         }
     }
 
@@ -96,12 +77,6 @@ namespace Android.Graphics
     {
         const float Advance = 0.6f;
 
-        Style style = Style.Fill;
-
-        public Paint()
-        {
-        }
-
         public Paint(PaintFlags flags)
         {
         }
@@ -112,7 +87,6 @@ namespace Android.Graphics
 
         public void SetStyle(Style style)
         {
-            this.style = style;
         }
 
         public float MeasureText(string text)
@@ -120,58 +94,36 @@ namespace Android.Graphics
             return text.Length * TextSize * Advance;
         }
 
-        internal string Describe()
-        {
-            return $"{Color} {style} {TextSize:0.##}";
-        }
-
         public sealed class Style : Java.Lang.Object
         {
-            readonly string name;
-
-            Style(string name)
+            Style()
             {
-                this.name = name;
             }
 
-            public static Style Fill { get; } = new Style("FILL");
-
-            public static Style Stroke { get; } = new Style("STROKE");
-
-            public override string ToString()
-            {
-                return name;
-            }
+            public static Style Fill { get; } = new Style();
         }
     }
 
     public class Canvas : Java.Lang.Object
     {
-        readonly Bitmap bitmap;
-
         public Canvas(Bitmap bitmap)
         {
-            this.bitmap = bitmap;
         }
 
         public void DrawRect(float left, float top, float right, float bottom, Paint paint)
         {
-            bitmap.Record($"rect {left:0.##},{top:0.##},{right:0.##},{bottom:0.##} {paint.Describe()}");
         }
 
         public void DrawRoundRect(float left, float top, float right, float bottom, float rx, float ry, Paint paint)
         {
-            bitmap.Record($"roundRect {left:0.##},{top:0.##},{right:0.##},{bottom:0.##} r{rx:0.##},{ry:0.##} {paint.Describe()}");
         }
 
         public void DrawText(string text, float x, float y, Paint paint)
         {
-            bitmap.Record($"text \"{text}\" {x:0.##},{y:0.##} {paint.Describe()}");
         }
 
         public void DrawLine(float startX, float startY, float stopX, float stopY, Paint paint)
         {
-            bitmap.Record($"line {startX:0.##},{startY:0.##},{stopX:0.##},{stopY:0.##} {paint.Describe()}");
         }
     }
 

@@ -4,7 +4,6 @@
 // waits until the user answers it.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Android.OS;
 
@@ -15,18 +14,12 @@ namespace Android.Host
         static readonly object gate = new object();
         static readonly List<Question> pending = new List<Question>();
 
-        /// <summary>The device's output; Console.Out when not set.</summary>
-        public static TextWriter Output { get; set; }
-
-        public static event Action<string> Shown;
-
         public static void Show(string line)
         {
             lock (gate)
             {
-                (Output ?? Console.Out).WriteLine(line);
+                Console.Out.WriteLine(line);
             }
-            Shown?.Invoke(line);
         }
 
         /// <summary>Shows the question with its numbered choices and keeps it until answered.</summary>

@@ -12,10 +12,7 @@ namespace Android.Locations
     {
         public Location(string provider)
         {
-            Provider = provider;
         }
-
-        public string Provider { get; }
 
         public double Latitude { get; set; }
 
@@ -43,7 +40,6 @@ namespace Android.Locations
     public class LocationManager : Java.Lang.Object
     {
         public const string GpsProvider = "gps";
-        public const string NetworkProvider = "network";
 
         readonly List<ILocationListener> listeners = new List<ILocationListener>();
 

@@ -1,4 +1,4 @@
-// Stands in for Mono.Android's Android.OS.Looper and Handler: the app's main thread. One dedicated
+// Stands in for Mono.Android's Android.OS.Looper: the app's main thread. One dedicated
 // thread runs the queued work in time order, with a SynchronizationContext installed so awaits
 // come back to it, as they do on Android's main thread.
 using System;
@@ -11,9 +11,6 @@ namespace Android.OS
     public sealed class Looper : Java.Lang.Object
     {
         static readonly Lazy<Looper> main = new Lazy<Looper>(() => new Looper("main"));
-
-        [ThreadStatic]
-        static Looper current;
 
         /// <summary>How long nothing may be due for the queue to count as idle.</summary>
         const int IdleGraceMillis = 50;
@@ -32,11 +29,6 @@ namespace Android.OS
         }
 
         public static Looper MainLooper => main.Value;
-
-        public static Looper MyLooper()
-        {
-            return current;
-        }
 
         public bool IsCurrentThread => System.Threading.Thread.CurrentThread == thread;
 
@@ -129,7 +121,6 @@ namespace Android.OS
 
         void Loop()
         {
-            current = this;
             SynchronizationContext.SetSynchronizationContext(new LooperSynchronizationContext(this));
             while (true)
             {
@@ -200,33 +191,6 @@ namespace Android.OS
             {
                 return this;
             }
-        }
-    }
-
-    public class Handler : Java.Lang.Object
-    {
-        public Handler()
-            : this(Looper.MyLooper() ?? Looper.MainLooper)
-        {
-        }
-
-        public Handler(Looper looper)
-        {
-            Looper = looper;
-        }
-
-        public Looper Looper { get; }
-
-        public bool Post(Action action)
-        {
-            Looper.Post(action);
-            return true;
-        }
-
-        public bool PostDelayed(Action action, long delayMillis)
-        {
-            Looper.PostDelayed(action, delayMillis);
-            return true;
         }
     }
 }

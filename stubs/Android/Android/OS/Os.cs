@@ -37,35 +37,27 @@ namespace Android.OS
 
     public static class StrictMode
     {
-        static ThreadPolicy threadPolicy;
-
+        /// <summary>Nothing here checks a thread's disk or network use, so no policy is kept.</summary>
         public static void SetThreadPolicy(ThreadPolicy policy)
         {
-            threadPolicy = policy;
         }
 
         public sealed class ThreadPolicy : Java.Lang.Object
         {
-            readonly bool permitAll;
-
-            ThreadPolicy(bool permitAll)
+            ThreadPolicy()
             {
-                this.permitAll = permitAll;
             }
 
             public sealed class Builder : Java.Lang.Object
             {
-                bool permitAll;
-
                 public Builder PermitAll()
                 {
-                    permitAll = true;
                     return this;
                 }
 
                 public ThreadPolicy Build()
                 {
-                    return new ThreadPolicy(permitAll);
+                    return new ThreadPolicy();
                 }
             }
         }

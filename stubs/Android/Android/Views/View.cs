@@ -11,8 +11,6 @@ namespace Android.Views
     public interface IViewParent : Runtime.IJavaObject
     {
         void BringChildToFront(View child);
-
-        void RequestLayout();
     }
 
     public class View : Java.Lang.Object
@@ -73,11 +71,6 @@ namespace Android.Views
         public void BringToFront()
         {
             Parent?.BringChildToFront(this);
-        }
-
-        public virtual void RequestLayout()
-        {
-            Parent?.RequestLayout();
         }
 
         public void Layout(int l, int t, int r, int b)

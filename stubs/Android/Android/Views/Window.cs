@@ -55,8 +55,6 @@ namespace Android.Views
         public WindowManagerFlags Flags { get; set; }
 
         public LayoutInDisplayCutoutMode LayoutInDisplayCutoutMode { get; set; }
-
-        public SoftInput SoftInputMode { get; set; }
     }
 
     [Flags]

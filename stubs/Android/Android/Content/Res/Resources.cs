@@ -20,18 +20,15 @@ namespace Android.Content.Res
         static readonly (string type, string name, string value)[] system =
         {
             ("dimen", "status_bar_height", "24dp"),
-            ("dimen", "navigation_bar_height", "48dp"),
         };
 
-        readonly string packageName;
         readonly string folder;
         readonly Dictionary<int, (string type, string name)> byId = new Dictionary<int, (string, string)>();
         readonly Dictionary<(string type, string name), int> byName = new Dictionary<(string, string), int>();
         readonly Dictionary<(string type, string name), string> values = new Dictionary<(string, string), string>();
 
-        internal Resources(string packageName, string folder, Type designer)
+        internal Resources(string folder, Type designer)
         {
-            this.packageName = packageName;
             this.folder = folder;
             for (int i = 0; i < system.Length; i++)
             {
@@ -90,7 +87,6 @@ namespace Android.Content.Res
             float number = float.Parse(value.Substring(0, value.Length - unit.Length), CultureInfo.InvariantCulture);
             float px = unit switch
             {
-                "px" => number,
                 "dp" or "dip" => number * DisplayMetrics.Density,
                 _ => throw new NotFoundException("Resource ID #0x" + resId.ToString("x") + " type " + unit + " is not valid"),
             };
@@ -135,10 +131,6 @@ namespace Android.Content.Res
         static int ColorValue(string value)
         {
             string hex = value.TrimStart('#');
-            if (hex.Length == 3 || hex.Length == 4)
-            {
-                hex = string.Concat(hex.Select(c => new string(c, 2)));
-            }
             uint argb = uint.Parse(hex, NumberStyles.HexNumber);
             return (int)(hex.Length == 6 ? argb | 0xff000000 : argb);
         }
@@ -183,7 +175,7 @@ namespace Android.Content.Res
             return new AppPackage
             {
                 Name = name,
-                Resources = new Resources(name, Path.Combine(folder, "Resources"), designer),
+                Resources = new Resources(Path.Combine(folder, "Resources"), designer),
             };
         }
     }
