@@ -31,12 +31,12 @@ namespace AndroidHost
 {
     static class Program
     {
-        const string Help = "actions: search TEXT | tap N|TEXT | fab | menu | map LAT,LON | answer N|TEXT | type TEXT | back | open | touch schedule | lowmemory | layers | page | quit";
+        const string Help = "actions: search TEXT | tap N|TEXT|N TEXT | fab | menu | map LAT,LON | answer N|TEXT | type TEXT | back | open | touch schedule | lowmemory | layers | page | quit";
 
         static MainActivity activity;
 
-        /// <summary>The last numbered list shown: what "tap N" taps.</summary>
-        static readonly List<(string text, Action tap)> choices = new List<(string, Action)>();
+        /// <summary>The last numbered list shown: what "tap N" taps, and a list row's view (its buttons are what "tap N TEXT" taps).</summary>
+        static readonly List<(string text, Action tap, Element row)> choices = new List<(string, Action, Element)>();
 
         /// <summary>Set when the search results have come.</summary>
         static readonly ManualResetEventSlim searched = new ManualResetEventSlim();
@@ -272,8 +272,8 @@ namespace AndroidHost
             {
                 choices.Clear();
                 // As many as the search card has badges for.
-                choices.AddRange(lines.Take(20).Select(l => (l.Name, (Action)(() => TapBadge(b => b.Line == l)))));
-                choices.AddRange(stations.Take(10).Select(st => (st.Name, (Action)(() => TapBadge(b => b.Station == st)))));
+                choices.AddRange(lines.Take(20).Select(l => (l.Name, (Action)(() => TapBadge(b => b.Line == l)), (Element)null)));
+                choices.AddRange(stations.Take(10).Select(st => (st.Name, (Action)(() => TapBadge(b => b.Station == st)), (Element)null)));
                 int shownLines = Math.Min(lines.Count, 20);
                 if (shownLines > 0)
                 {
@@ -336,10 +336,11 @@ namespace AndroidHost
                 {
                     int index = i;
                     Cell cell = items[index];
-                    // A row is tapped as a whole: its buttons are left out.
-                    string text = string.Join(" ", cell is ViewCell viewCell ? Texts(viewCell.View, Rectangle.Zero, null).Where(t => !t.StartsWith("[")) : new string[0]);
-                    choices.Add((text, () => list.NotifyRowTapped(index, cell)));
-                    yield return $"{choices.Count}) {text}";
+                    // A row is tapped as a whole by its text; its buttons, shown after it, one by one.
+                    string[] texts = cell is ViewCell viewCell ? Texts(viewCell.View, Rectangle.Zero, null).ToArray() : new string[0];
+                    string text = string.Join(" ", texts.Where(t => !t.StartsWith("[")));
+                    choices.Add((text, () => list.NotifyRowTapped(index, cell), (cell as ViewCell)?.View));
+                    yield return $"{choices.Count}) " + string.Join(" ", texts.Where(t => !t.StartsWith("[")).Concat(texts.Where(t => t.StartsWith("["))));
                 }
                 yield break;
             }
@@ -384,13 +385,22 @@ namespace AndroidHost
             return source is FileImageSource file ? "[" + Regex.Replace(file.File, @"^ic_|_[a-z]+\d*_\d+dp\.png$", "") + "]" : null;
         }
 
-        /// <summary>Taps the item numbered N in the last list shown, or the first one (or visible element) showing the text.</summary>
+        /// <summary>
+        /// Taps the item numbered N in the last list shown, or the button of list row N showing the
+        /// text (or icon), or the first item (or visible element) showing the text.
+        /// </summary>
         static void TapChoice(string argument)
         {
             Action tap;
+            Match inRow = Regex.Match(argument, @"^(\d+) (.+)$");
             lock (choices)
             {
-                tap = int.TryParse(argument, out int number) && number >= 1 && number <= choices.Count
+                Element row = inRow.Success && int.Parse(inRow.Groups[1].Value) is int rowNumber && rowNumber >= 1 && rowNumber <= choices.Count
+                    ? choices[rowNumber - 1].row : null;
+                VisualElement button = row?.Descendants().Prepend(row).OfType<VisualElement>().FirstOrDefault(b => (b is Button || b is FormsImageButton)
+                    && b.IsVisible && string.Equals(Own(b), "[" + inRow.Groups[2].Value + "]", StringComparison.OrdinalIgnoreCase));
+                tap = button != null ? () => Tap(button)
+                    : int.TryParse(argument, out int number) && number >= 1 && number <= choices.Count
                     ? choices[number - 1].tap
                     : choices.Where(c => string.Equals(c.text, argument, StringComparison.OrdinalIgnoreCase))
                         .Concat(choices.Where(c => c.text.IndexOf(argument, StringComparison.OrdinalIgnoreCase) >= 0))

@@ -2,9 +2,11 @@
 // element of a shown page (and each added later) is marked platform-enabled and gets the
 // renderer registered for it; the page is laid out at the screen size and told it appears. It is
 // the Forms navigation's platform part, so modal pushes and pops show and hide pages, with
-// Appearing and Disappearing around them.
+// Appearing and Disappearing around them. A list's rows are shown as its adapter shows them: each
+// row's cell view gets its renderers, and loses them when the row or the list goes.
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Linq;
 using System.Threading.Tasks;
 using Android.App;
@@ -22,6 +24,7 @@ namespace Xamarin.Forms.Platform.Android
 
         readonly Context context;
         readonly List<Page> modalStack = new List<Page>();
+        readonly Dictionary<ListView, List<Cell>> rows = new Dictionary<ListView, List<Cell>>();
         Page page;
 
         internal Platform(Context context)
@@ -184,16 +187,62 @@ namespace Xamarin.Forms.Platform.Android
                 ((PlatformLayout)View).AddView(renderer.View);
                 renderer.SetElement(visual);
             }
+            if (visual is ListView list && !rows.ContainsKey(list))
+            {
+                rows[list] = new List<Cell>();
+                list.TemplatedItems.CollectionChanged += OnRowsChanged;
+                ShowRows(list);
+            }
         }
 
         void Detach(Element element)
         {
+            if (element is ListView list && rows.Remove(list, out List<Cell> shown))
+            {
+                list.TemplatedItems.CollectionChanged -= OnRowsChanged;
+                foreach (Element rowElement in shown.SelectMany(RowElements))
+                {
+                    Detach(rowElement);
+                }
+            }
             if (element is VisualElement visual && GetRenderer(visual) is IVisualElementRenderer renderer)
             {
                 visual.ClearValue(RendererProperty);
                 ((PlatformLayout)View).RemoveView(renderer.View);
                 renderer.View.Dispose();
             }
+        }
+
+        void OnRowsChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            ((Activity)context).RunOnUiThread(() =>
+            {
+                foreach (ListView list in rows.Keys.Where(l => l.TemplatedItems == sender).ToList())
+                {
+                    ShowRows(list);
+                }
+            });
+        }
+
+        /// <summary>The rows gone lose their renderers; the new ones get them.</summary>
+        void ShowRows(ListView list)
+        {
+            List<Cell> shown = rows[list];
+            foreach (Cell gone in shown.Except(list.TemplatedItems).ToList())
+            {
+                shown.Remove(gone);
+                RowElements(gone).ToList().ForEach(Detach);
+            }
+            foreach (Cell cell in list.TemplatedItems.Except(shown).ToList())
+            {
+                shown.Add(cell);
+                RowElements(cell).ToList().ForEach(Attach);
+            }
+        }
+
+        static IEnumerable<Element> RowElements(Cell cell)
+        {
+            return cell is ViewCell viewCell && viewCell.View != null ? new Element[] { viewCell.View }.Concat(viewCell.View.Descendants()) : new Element[0];
         }
 
         /// <summary>The renderers' views are placed by their renderers, where their elements are.</summary>

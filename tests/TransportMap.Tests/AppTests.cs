@@ -109,6 +109,44 @@ namespace TransportMap.Tests
             }
         }
 
+        static void OpenSavedRoute(AppRun app)
+        {
+            TapStations(app, app.TwoStationsOnALine());
+            Way(app);
+            app.Send("fab");
+            app.WaitFor("page: RoutesPage");
+            app.WaitFor("1) From ");
+        }
+
+        [Fact]
+        public void ARemovedRouteLeavesTheListAndUndoBringsItBack()
+        {
+            using var app = new AppRun();
+            OpenSavedRoute(app);
+
+            app.Send("tap 1 delete_outline");
+            app.WaitFor("? Snackbar: Route removed");
+            Assert.DoesNotContain(app.PageWith("pageLabel: "), l => l.StartsWith("1) "));
+            app.Send("answer Undo");
+
+            Assert.StartsWith("1) From ", app.PageWith("1) ").Single(l => l.StartsWith("1) ")));
+        }
+
+        [Fact]
+        public void BackClosesTheRoutesPageThenSendsTheAppToTheBackground()
+        {
+            using var app = new AppRun();
+            OpenSavedRoute(app);
+
+            app.Send("back");
+            app.WaitFor("page: MainPage");
+            app.Send("back");
+            app.WaitFor("(the app went to the background)");
+            app.Send("open");
+
+            Assert.Contains(app.PageWith("searchBar: "), l => l.StartsWith("searchBar: "));
+        }
+
         [Fact]
         public void MenuChoiceIsCarriedOut()
         {

@@ -51,7 +51,7 @@ namespace Android.Host
 
         /// <summary>
         /// Answers the oldest pending question with a choice given by its number (from 1) or its
-        /// text; false when nothing is asked or no choice matches.
+        /// text (the oldest that offers it); false when nothing is asked or no choice matches.
         /// </summary>
         public static bool Answer(string choiceTextOrNumber)
         {
@@ -59,12 +59,12 @@ namespace Android.Host
             int choice;
             lock (gate)
             {
-                question = pending.FirstOrDefault();
+                string text = (choiceTextOrNumber ?? "").Trim();
+                question = pending.FirstOrDefault(q => q.Choices.Contains(text, StringComparer.OrdinalIgnoreCase)) ?? pending.FirstOrDefault();
                 if (question == null)
                 {
                     return false;
                 }
-                string text = (choiceTextOrNumber ?? "").Trim();
                 choice = -1;
                 for (int i = 0; i < question.Choices.Count && choice < 0; i++)
                 {
