@@ -337,10 +337,10 @@ namespace AndroidHost
                     int index = i;
                     Cell cell = items[index];
                     // A row is tapped as a whole by its text; its buttons, shown after it, one by one.
-                    string[] texts = cell is ViewCell viewCell ? Texts(viewCell.View, Rectangle.Zero, null).ToArray() : new string[0];
+                    string[] texts = cell is ViewCell viewCell ? Texts(viewCell.View, Rectangle.Zero, null).OrderBy(t => t.StartsWith("[")).ToArray() : new string[0];
                     string text = string.Join(" ", texts.Where(t => !t.StartsWith("[")));
                     choices.Add((text, () => list.NotifyRowTapped(index, cell), (cell as ViewCell)?.View));
-                    yield return $"{choices.Count}) " + string.Join(" ", texts.Where(t => !t.StartsWith("[")).Concat(texts.Where(t => t.StartsWith("["))));
+                    yield return $"{choices.Count}) " + string.Join(" ", texts);
                 }
                 yield break;
             }
@@ -397,8 +397,7 @@ namespace AndroidHost
             {
                 Element row = inRow.Success && int.Parse(inRow.Groups[1].Value) is int rowNumber && rowNumber >= 1 && rowNumber <= choices.Count
                     ? choices[rowNumber - 1].row : null;
-                VisualElement button = row?.Descendants().Prepend(row).OfType<VisualElement>().FirstOrDefault(b => (b is Button || b is FormsImageButton)
-                    && b.IsVisible && string.Equals(Own(b), "[" + inRow.Groups[2].Value + "]", StringComparison.OrdinalIgnoreCase));
+                VisualElement button = row?.Descendants().Prepend(row).OfType<VisualElement>().FirstOrDefault(b => ShowsButton(b, inRow.Groups[2].Value) && b.IsVisible);
                 tap = button != null ? () => Tap(button)
                     : int.TryParse(argument, out int number) && number >= 1 && number <= choices.Count
                     ? choices[number - 1].tap
@@ -410,7 +409,7 @@ namespace AndroidHost
             {
                 // A button showing the text (or icon), else an entry or editor showing it (its text,
                 // or its placeholder while empty), else a label showing it (a check box's label: the box).
-                Element shown = (Element)TopPage.Descendants().OfType<VisualElement>().FirstOrDefault(b => (b is Button || b is FormsImageButton) && Shown(b) && string.Equals(Own(b), "[" + argument + "]", StringComparison.OrdinalIgnoreCase))
+                Element shown = (Element)TopPage.Descendants().OfType<VisualElement>().FirstOrDefault(b => ShowsButton(b, argument) && Shown(b))
                     ?? (Element)TopPage.Descendants().OfType<InputView>().FirstOrDefault(i => Shown(i) && string.Equals(string.IsNullOrEmpty(i.Text) ? i.Placeholder : i.Text, argument, StringComparison.OrdinalIgnoreCase))
                     ?? TopPage.Descendants().OfType<Label>().FirstOrDefault(l => Shown(l) && string.Equals(l.Text, argument, StringComparison.OrdinalIgnoreCase));
                 tap = shown != null ? () => Tap(shown is Label ? Beside<CheckBox>(shown) ?? shown : shown) : (Action)null;
@@ -421,6 +420,12 @@ namespace AndroidHost
                 return;
             }
             tap();
+        }
+
+        /// <summary>Whether the element is a button (or icon button) showing the text.</summary>
+        static bool ShowsButton(VisualElement element, string text)
+        {
+            return (element is Button || element is FormsImageButton) && string.Equals(Own(element), "[" + text + "]", StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>Whether the element shows: it and the elements around it visible, and within them and the screen.</summary>

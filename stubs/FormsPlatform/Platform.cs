@@ -141,7 +141,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             shown.DescendantAdded += OnDescendantAdded;
             shown.DescendantRemoved += OnDescendantRemoved;
-            foreach (Element element in new Element[] { shown }.Concat(shown.Descendants()))
+            foreach (Element element in Tree(shown))
             {
                 Attach(element);
             }
@@ -151,7 +151,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             hidden.DescendantAdded -= OnDescendantAdded;
             hidden.DescendantRemoved -= OnDescendantRemoved;
-            foreach (Element element in new Element[] { hidden }.Concat(hidden.Descendants()))
+            foreach (Element element in Tree(hidden))
             {
                 Detach(element);
             }
@@ -242,7 +242,13 @@ namespace Xamarin.Forms.Platform.Android
 
         static IEnumerable<Element> RowElements(Cell cell)
         {
-            return cell is ViewCell viewCell && viewCell.View != null ? new Element[] { viewCell.View }.Concat(viewCell.View.Descendants()) : new Element[0];
+            return cell is ViewCell viewCell && viewCell.View != null ? Tree(viewCell.View) : new Element[0];
+        }
+
+        /// <summary>The element and all its descendants.</summary>
+        static IEnumerable<Element> Tree(Element element)
+        {
+            return new Element[] { element }.Concat(element.Descendants());
         }
 
         /// <summary>The renderers' views are placed by their renderers, where their elements are.</summary>
