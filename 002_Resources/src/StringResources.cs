@@ -87,8 +87,12 @@ public class StringResources
             isResourcesLoaded = true;
         }
 
-        // A missing key in the selected language throws rather than falling back to English.
-        strings[Language.Current].TryGetValue(tag, out string res);
+        // A key with no text in the selected language falls back to English; one missing there too
+        // throws.
+        if (!strings[Language.Current].TryGetValue(tag, out string res))
+        {
+            strings[Language.DEFAULT_LANG].TryGetValue(tag, out res);
+        }
         if (res == null)
         {
             throw new System.Exception(string.Format("No string provided in VResources with tag '{0}'", tag));

@@ -29,5 +29,20 @@ namespace TransportMap.Tests
             Assert.Equal("Hello", Resources.StringResources.Get("greeting"));
             Assert.Equal("Bye", Resources.StringResources.Get("farewell"));
         }
+
+        [Fact]
+        public void AnEmptyCellInTheChosenLanguageFallsBackToEnglish()
+        {
+            Resources.Language.Current = "pl";
+            try
+            {
+                Assert.Equal("Cześć", Resources.StringResources.Get("greeting"));
+                Assert.Equal("Bye", Resources.StringResources.Get("farewell"));
+            }
+            finally
+            {
+                Resources.Language.Current = Resources.Language.DEFAULT_LANG;
+            }
+        }
     }
 }

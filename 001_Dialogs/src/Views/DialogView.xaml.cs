@@ -12,6 +12,9 @@ namespace Dialogs.Views
         //Timer for auto-hide
         System.Timers.Timer autoHideTimer;
 
+        //Message the timer was started for
+        Message autoHideMessage;
+
         //Old height of title, text and snack
         double titleOldHeight = 0;
         double textOldHeight = 0;
@@ -177,8 +180,9 @@ namespace Dialogs.Views
                     }
 
                     // Buttons add only their own height; their gap is already in the title/text
-                    // +10 steps, and with no title or text they sit at 20.
-                    positionY += leftButton.Height;
+                    // +10 steps, and with no title or text they sit at 20. A hidden button is not
+                    // laid out, so the height is taken from a shown one.
+                    positionY += leftButton.IsVisible ? leftButton.Height : rightButton.IsVisible ? rightButton.Height : 0;
                 }
                 else
                 {
@@ -237,22 +241,29 @@ namespace Dialogs.Views
 
                 //Auto hide
                 autoHideTimer?.Stop();
-                // TimeOut is in milliseconds; 0 or less leaves the panel open until a button or
+                // TimeOut is in seconds; 0 or less leaves the panel open until a button or
                 // caller clears it.
                 if (Message.TimeOut > 0)
                 {
                     if (autoHideTimer == null)
                     {
-                        // One timer is reused; its Elapsed runs on a pool thread, but setting
-                        // Message to null sends the work back through the main thread.
-                        autoHideTimer = new System.Timers.Timer { Interval = Message.TimeOut };
+                        // One timer is reused; its Elapsed runs on a pool thread, so the message
+                        // is cleared on the main thread, and only if it is still the one timed.
+                        autoHideTimer = new System.Timers.Timer { Interval = Message.TimeOut * 1000 };
                         autoHideTimer.Elapsed += (s, e) =>
                         {
                             autoHideTimer?.Stop();
-                            Message = null;
+                            Device.BeginInvokeOnMainThread(() =>
+                            {
+                                if (Message == autoHideMessage)
+                                {
+                                    Message = null;
+                                }
+                            });
                         };
                     }
-                    autoHideTimer.Interval = Message.TimeOut;
+                    autoHideMessage = Message;
+                    autoHideTimer.Interval = Message.TimeOut * 1000;
                     autoHideTimer.Start();
                 }
             });
@@ -261,6 +272,8 @@ namespace Dialogs.Views
         //Button clicked
         void ButtonClicked(object sender, EventArgs e)
         {
+            // The user interacted, so the auto-hide is cancelled.
+            autoHideTimer?.Stop();
             // A set handler replaces the default close, so the handler must clear Message itself
             // to hide the panel.
             if (Message != null && Message.ButtonClick != null)
@@ -276,6 +289,7 @@ namespace Dialogs.Views
         //Left button clicked
         void LeftButtonClicked(object sender, EventArgs e)
         {
+            autoHideTimer?.Stop();
             // With no handler, the button just closes the panel.
             if (Message != null && Message is Dialog && ((Dialog)Message).LeftButtonClick != null)
             {
@@ -290,6 +304,7 @@ namespace Dialogs.Views
         //Right button clicked
         void RightButtonClicked(object sender, EventArgs e)
         {
+            autoHideTimer?.Stop();
             if (Message != null && Message is Dialog && ((Dialog)Message).RightButtonClick != null)
             {
                 ((Dialog)Message).RightButtonClick();
