@@ -35,7 +35,7 @@ namespace TransportMap
         #region Other
         public static void TryOpenUri(string uri)
         {
-            string reformed = uri.Contains("http") ? uri : "http://" + uri;
+            string reformed = uri.StartsWith("http") ? uri : "http://" + uri;
             Launcher.OpenAsync(new Uri(reformed));
         }
 

@@ -132,7 +132,17 @@ namespace TransportMap
             if (await UpdateDatabase.DownloadNewDatabaseFileAsync(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), LOCAL_DB_NAME_TMP), 29, debug))
             {
                 main.Close();
-                await UpdateDatabaseFileFromTmp(dest);
+                try
+                {
+                    await UpdateDatabaseFileFromTmp(dest);
+                }
+                catch (Exception e)
+                {
+                    // The copy failed: the connection is opened again and the update fails.
+                    Console.WriteLine(e.Message);
+                    main = new SQLiteConnection(dest, SQLiteOpenFlags.ReadOnly, storeDateTimeAsTicks: true);
+                    return false;
+                }
                 if (!debug) pref.SetInt(LOCAL_DB_VERSION, remoteVersion);
 
                 colors = null;

@@ -359,10 +359,10 @@ namespace TransportMap {
 					infoWindowTranslationTimer = new System.Timers.Timer () { //wait a little bit before playing a FAB scale
 						Interval = 160
 					};
-					// Runs on a timer thread, not the UI thread; UpdateFAB then touches view
-					// properties from there.
+					// Runs on a timer thread, so UpdateFAB is sent to the UI thread, where it
+					// touches view properties.
 					infoWindowTranslationTimer.Elapsed += (s, te) => {
-						UpdateFAB ();
+						Device.BeginInvokeOnMainThread (UpdateFAB);
 						// Stopped after each fire so it behaves as a one-shot until the next
 						// translation change restarts it.
 						infoWindowTranslationTimer?.Stop ();
@@ -414,6 +414,8 @@ namespace TransportMap {
 					await fabButton.ScaleTo (1, 160, Easing.SpringOut);
 				}
 			} else {
+				// No icon is shown, so the next icon scales the button in again.
+				lastFABIcon = null;
 				await fabButton.ScaleTo (0, 160);
 			}
 		}

@@ -72,14 +72,15 @@ namespace TransportMap
         public static readonly BindableProperty IsCheckedProperty = BindableProperty.Create(
           nameof(IsChecked),
           typeof(bool),
-          typeof(ImageButton),
+          typeof(MapButton),
           false,
           BindingMode.TwoWay,
           propertyChanged: IsCheckedChanged);
 
         /// <summary>
         /// Runs only when IsChecked actually changes, so images assigned later are not shown until
-        /// the next change. Anything other than true shows the unchecked image.
+        /// the next change (but for a first image). Anything other than true shows the unchecked
+        /// image.
         /// </summary>
         private static void IsCheckedChanged(BindableObject bindable, object oldValue, object newValue)
         {
@@ -135,6 +136,22 @@ namespace TransportMap
 
         public FileImageSource ImageChecked { get; set; }
 
-        public FileImageSource ImageUnchecked { get; set; }
+        FileImageSource imageUnchecked;
+
+        /// <summary>
+        /// Also shown at once when the button has no image yet, as the constructor intends.
+        /// </summary>
+        public FileImageSource ImageUnchecked
+        {
+            get { return imageUnchecked; }
+            set
+            {
+                imageUnchecked = value;
+                if (ImageSource == null)
+                {
+                    ImageSource = value;
+                }
+            }
+        }
     }
 }

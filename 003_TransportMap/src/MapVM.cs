@@ -1331,7 +1331,7 @@ namespace TransportMap
             }
             else if (await Application.Current.MainPage.DisplayAlert("", VResources.Get("dialog_new_database_tryagain"), "OK", VResources.Get("settings_cancel")))
             {
-                UpdateDatabase();
+                UpdateDatabase(debug);
             }
         }
 

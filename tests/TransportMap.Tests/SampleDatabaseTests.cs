@@ -52,6 +52,10 @@ namespace TransportMap.Tests
             List<TPointFeature> stops = await new FeatureProvider().GetStationFeaturesAsync(-1, (await Station("Plac Grunwaldzki")).StationID);
             Assert.Equal(2, stops.Count);
             Assert.All(stops, p => Assert.Equal("st-sec", p.Attributes["STYLE"]));
+
+            // A main station without stops of its own is the centre of its connection circle.
+            TPointFeature lone = await new FeatureProvider().GetStationConnectionFeaturesAsync(new TransportStation { StationID = 999, Main = 1, Lat = 51.1, Lon = 17.0 });
+            Assert.Equal((51.1, 17.0, "0"), (lone.Lat, lone.Lon, lone.Attributes["STATIONRADIUS1"]));
         }
 
         [Fact]
@@ -65,6 +69,18 @@ namespace TransportMap.Tests
             Assert.Equal("Dworzec Główny", tram2.Last().NameB);
             // Galeria Dominikańska - Plac Grunwaldzki is one pair shared by trams 2 and 10.
             Assert.Equal(new[] { 1, 3 }, pairs.FindAll(p => p.ID == tram2[2].ID).Select(p => p.LineID));
+        }
+
+        [Fact]
+        public async Task EveryPathOfALineKeepsTheNameOfItsPlate()
+        {
+            // As PlateDrawer names the plates of tram 10's pairs.
+            (await Db.GetPairsAsync()).FindAll(p => p.LineID == 3).ForEach(p => p.LabelName = "LABELID3");
+
+            List<TLineFeature> paths = await FeatureProvider.GetLineFeaturesAsync(3);
+
+            Assert.NotEmpty(paths);
+            Assert.All(paths, f => Assert.Equal("LABELID3", f.Attributes["LABELID"]));
         }
 
         [Fact]

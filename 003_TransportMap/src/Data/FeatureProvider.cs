@@ -98,8 +98,8 @@ namespace TransportMap.Data
             {
                 string sLineID = lineID.ToString();
                 bool ChangeLabel = lastStations.Contains(station);
-                // The first line ID becomes LINEID and the last becomes LINEIDSEC, so a station
-                // with no lines would throw on the index below.
+                // The first line ID becomes LINEID and the last becomes LINEIDSEC; a station with
+                // no lines gets line 0 and a small style.
                 int lineCount = station.GetLinesAcrossIDs().Count();
                 if (lineID == -1 || station.GetLinesAcrossIDs().Contains(sLineID))
                 {
@@ -107,7 +107,7 @@ namespace TransportMap.Data
                     point.Attributes.Add("STATIONID", station.StationID.ToString()); //ID of the station 
                     point.Attributes.Add("STATIONNAME", station.Name); //Name of the station 
                     point.Attributes.Add("TYPE", "station");
-                    point.Attributes.Add("LINEID", station.GetLinesAcrossIDs()[0]);
+                    point.Attributes.Add("LINEID", lineCount > 0 ? station.GetLinesAcrossIDs()[0] : "0");
                     // Branch order matters: secondary stations win over line-end styling, and line
                     // ends win over per-type small styles.
                     if (station.Main != 1)//Additional station
@@ -122,7 +122,7 @@ namespace TransportMap.Data
                     {
                         point.Attributes.Add("STYLE", "st-r-last"); //Line end (not metro or bus)
                     }
-                    else if (station.GetTransportType() == TransportType.Bus || station.GetTransportType() == TransportType.Ferry || station.GetTransportType() == TransportType.River || station.GetTransportType() == TransportType.Train || station.GetTransportType() == TransportType.Tram || lineCount == 1)
+                    else if (station.GetTransportType() == TransportType.Bus || station.GetTransportType() == TransportType.Ferry || station.GetTransportType() == TransportType.River || station.GetTransportType() == TransportType.Train || station.GetTransportType() == TransportType.Tram || lineCount <= 1)
                     {                       
                         switch (station.GetTransportType())
                         {
@@ -199,10 +199,10 @@ namespace TransportMap.Data
                 Lats.Add(station.Lat);
                 Lons.Add(station.Lon);
             }
-            // This is the centre of the bounding box, not the mean. Max and Min throw on an empty
-            // list, so a station with no children fails here before the Count check below.
-            double midLat = (Lats.Max() + Lats.Min()) / 2;
-            double midLon = (Lons.Max() + Lons.Min()) / 2;
+            // This is the centre of the bounding box, not the mean; a station with no children is
+            // its own centre.
+            double midLat = Lats.Count > 0 ? (Lats.Max() + Lats.Min()) / 2 : mainStation.Lat;
+            double midLon = Lons.Count > 0 ? (Lons.Max() + Lons.Min()) / 2 : mainStation.Lon;
             //Order substation by distance from center, nearest first:
             subStations = subStations.OrderBy(x => WebMercator.GetDistance(midLat, midLon, x.Lat, x.Lon)).ToList();
             double sr1 = 0;
@@ -535,9 +535,7 @@ namespace TransportMap.Data
                 lineFeature.Attributes.Add("TYPE", "line");
                 if (lastLabelName != null)
                 {
-                    // The final flush prefixes LABELID with "LABELID", while mid-loop flushes
-                    // store the raw label name.
-                    lineFeature.Attributes.Add("LABELID", "LABELID" + lastLabelName);
+                    lineFeature.Attributes.Add("LABELID", lastLabelName);
                     lineFeature.Attributes.Add("ZOOMID", zoomID.ToString());
                 }
                 result.Add(lineFeature);

@@ -117,7 +117,8 @@ namespace TransportMap.Model
             if (linesAcross != null)
                 return linesAcross;
 
-            linesAcross = new List<TransportLine>();
+            // Filled apart and cached once whole, so a call meanwhile loads its own.
+            var result = new List<TransportLine>();
             var lines = await App.Database.GetLinesAsync();
             foreach (var strLineID in GetLinesAcrossIDs())
             {
@@ -126,12 +127,12 @@ namespace TransportMap.Model
                     var l = lines.Find(x => x.ID == lineID);
                     if (l != null)
                     {
-                        linesAcross.Add(l);
+                        result.Add(l);
                     }
                 }
             }
 
-            return linesAcross;
+            return linesAcross = result;
         }
 
         public string[] GetLinesAcrossIDs()

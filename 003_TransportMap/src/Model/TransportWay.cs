@@ -58,8 +58,8 @@ namespace TransportMap.Model
             {
                 stationA = value;
                 OnPropertyChanged(nameof(StationAName));
-                // Starts the line reload without awaiting it; results from overlapping loads may
-                // finish out of order.
+                // Starts the line reload without awaiting it; of overlapping loads, only the one
+                // for the current stations keeps its lines.
                 LoadLinesAcrossAsync();
             }
         }
@@ -130,7 +130,11 @@ namespace TransportMap.Model
         /// </summary>
         public async void LoadLinesAcrossAsync()
         {
-            TransportLinesAcrossPair = await App.Database.GetLinesAcrossAsync(GetLinesAcrossIDs());
+            string[] ids = GetLinesAcrossIDs();
+            List<TransportLine> lines = await App.Database.GetLinesAcrossAsync(ids);
+            // A station changed meanwhile, and the newer load sets the lines.
+            if (ids.SequenceEqual(GetLinesAcrossIDs()))
+                TransportLinesAcrossPair = lines;
         }
 
         public string[] GetLinesAcrossIDs()

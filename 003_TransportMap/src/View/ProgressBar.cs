@@ -113,7 +113,12 @@ namespace TransportMap.View
                 // Holds a titled bar at 100 for two seconds so the caption can be read before
                 // fading.
                 if(!string.IsNullOrEmpty(ProgressTitle))
+                {
                     await Task.Delay(2000);
+                    // A new run started during the hold; the bar stays for it.
+                    if(Progress != 100)
+                        return;
+                }
 
                 await this.FadeTo(0, 320);
                 IsVisible = false;

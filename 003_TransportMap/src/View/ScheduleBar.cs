@@ -39,6 +39,9 @@ namespace TransportMap.View
 
         List<Schedule> scheduleList;
 
+        /// <summary>Counts the renders started, so an older one still building stops.</summary>
+        int renderCount;
+
         public SelectedObject Selected
         {
             get => (SelectedObject)GetValue(SelectedProperty);
@@ -135,7 +138,11 @@ namespace TransportMap.View
         /// </summary>
         async Task RenderSchedule()
         {
+            int render = ++renderCount;
             await scheduleGrid.FadeTo(0, 120);
+            // A newer render has started; it builds the timetable itself.
+            if (render != renderCount)
+                return;
 
             scheduleGrid.Children.Clear();
 
@@ -157,6 +164,8 @@ namespace TransportMap.View
                 // Fill awaits station lookups, so the grid is complete before it is added to the
                 // page.
                 await sg.Fill(scheduleGroup);
+                if (render != renderCount)
+                    return;
 
                 scheduleGrid.Children.Add(sg);
                 // The list is reused for the next group, so it is cleared only after the grid has
@@ -199,7 +208,13 @@ namespace TransportMap.View
             if (show)
             {
                 if (Selected.Value is TransportLine selLine)
+                {
                     scheduleList = await selLine.GetScheduleAsync();
+                    // The selection changed while the schedule loaded; that change refreshes the
+                    // bar itself.
+                    if (Selected?.Value != selLine)
+                        return;
+                }
             }
 
             show = show && scheduleList != null && scheduleList.Count > 0;

@@ -498,8 +498,7 @@ namespace TransportMap.View
             // have only one parent.
             lines.Children.Clear();
             stations.Children.Clear();
-            // Both lists must be non-null. If either is null, the flexes stay empty and no refresh
-            // happens from here.
+            // Both lists must be non-null. If either is null, the flexes stay empty.
             if (LineResults != null && StationResults != null)
             {
                 // Both the result count and the pool size bound the index. For example, 25 lines
@@ -526,9 +525,9 @@ namespace TransportMap.View
                     stationsMore.Text = $"+{StationResults.Count - stationBadges.Count}";
                     stations.Children.Add(stationsMore);
                 }
-
-                RefreshView();
             }
+
+            RefreshView();
         }
 
         /// <summary>

@@ -48,7 +48,7 @@ namespace TransportMap.View
             // every other change does nothing.
             if (Progress > 95)
             {
-                InputTransparent = false;
+                InputTransparent = true;
                 // The fade takes 320 ms, and only after it finishes is the view hidden and removed
                 // from layout.
                 await this.FadeTo(0, 320);

@@ -259,7 +259,7 @@ namespace TransportMap.View
                 return string.Empty;
             // A long name is cut to maxLength characters and followed by an ellipsis. For example,
             // "ABCDEFGHIJKL" with 10 gives "ABCDEFGHIJ…".
-            if (value.Length >= maxLength)
+            if (value.Length > maxLength)
                 return value.Substring(0, maxLength) + "…";
             else
                 return value;

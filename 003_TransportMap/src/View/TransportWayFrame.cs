@@ -65,10 +65,18 @@ namespace TransportMap.View
 
         private void RefreshView(object sender, EventArgs args)
         {
-            // An empty or missing line list leaves the previous children and colours in place
-            // rather than clearing the card.
+            // Limpiamos
+            icons.Clear();
+            letterA = null; letterB = null;
+            container.Children.Clear();
+
+            // An empty or missing line list leaves the card empty, in the white of a route with
+            // no line.
             if (Way == null || Way.TransportLinesAcrossPair == null || Way.TransportLinesAcrossPair.Count == 0)
+            {
+                BackgroundColor = BorderColor = Color.White;
                 return;
+            }
 
             // Colores
             BackgroundColor = Color.FromHex("#" + Way.TopLineColor);
@@ -76,11 +84,6 @@ namespace TransportMap.View
             // The contrast colour drives both the letter text and which icon file is loaded, so
             // all content stays readable on the line colour.
             var counterColor = Util.GetCounterColor(BackgroundColor);
-
-            // Limpiamos
-            icons.Clear();
-            letterA = null; letterB = null;
-            container.Children.Clear();
 
             // Icons are only added when StationA exists, so a route without a start shows at most
             // the end letter.

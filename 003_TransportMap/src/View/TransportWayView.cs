@@ -379,9 +379,18 @@ namespace TransportMap.View
             {
                 nccOld.CollectionChanged -= transportWayView.WaysCollectionChanged;
             }
-            // A null sender and args skip the add/remove branches and only reposition the view;
-            // frames for items already in the new collection are not created here.
-            transportWayView.WaysCollectionChanged(null, null);
+            // The old collection's frames go, and the routes already in the new one get theirs as if
+            // just added; with none, a null sender and args only reposition the view.
+            if (oldValue is IEnumerable<TransportWay> oldWays)
+            {
+                foreach (TransportWay way in oldWays)
+                    way.PropertyChanged -= transportWayView.RefreshWay;
+            }
+            transportWayView.container.Children.Clear();
+            if (newValue is IList items && items.Count > 0)
+                transportWayView.WaysCollectionChanged(newValue, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, items));
+            else
+                transportWayView.WaysCollectionChanged(null, null);
         }
 
         /// <summary>
@@ -589,13 +598,12 @@ namespace TransportMap.View
                 this.stationB.Text = "";
             }
 
+            // The previous route's badges go, also when the current route has no lines.
+            this.lines.Children.Clear();
             if (CurrentWay != null && CurrentWay.TransportLinesAcrossPair != null)
             {
-                // When the route has no lines, the previous route's badges are not cleared and
-                // stay on screen.
                 if (CurrentWay.TransportLinesAcrossPair.Count > 0)
                 {
-                    this.lines.Children.Clear();
                     // Sorted by type, then shorter names first, then alphabetically, so for the
                     // same type "9" comes before "10".
                     foreach (TransportLine line in CurrentWay.TransportLinesAcrossPair.OrderBy(l => l.TypeOrder).ThenBy(l => l.Name.Length).ThenBy(l => l.Name).ToList())
