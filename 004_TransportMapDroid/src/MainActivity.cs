@@ -482,7 +482,9 @@ namespace TransportMap.Droid
             {
                 lang = Util.TryToCalculateRelevantLangCode(CultureInfo.CurrentUICulture.TwoLetterISOLanguageName);
             }
-            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.GetCultureInfo(lang);
+            // The UI culture and the string table follow the language too, not only formatting.
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.GetCultureInfo(lang);
+            VResources.SetLang(lang);
         }
     }
 

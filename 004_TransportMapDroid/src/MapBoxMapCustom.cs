@@ -914,8 +914,8 @@ namespace TransportMap.Droid
                 longitudeToAdd = eastLongitude * minBorderWidth;
 
             LatLngBounds latLngBounds = new LatLngBounds.Builder()
-                .Include(new LatLng(northLatitude + latitudeToAdd, eastLongitude - longitudeToAdd))
-                .Include(new LatLng(southLatitude - latitudeToAdd, westLongitude + longitudeToAdd))
+                .Include(new LatLng(northLatitude + latitudeToAdd, eastLongitude + longitudeToAdd))
+                .Include(new LatLng(southLatitude - latitudeToAdd, westLongitude - longitudeToAdd))
                 .Build();
 
             // 80 is extra screen padding in pixels around the bounds.

@@ -75,9 +75,8 @@ namespace TransportMap.Droid
 
             if (e.PropertyName == MapButton.InkColorProperty.PropertyName)
             {
-                // This path sets a plain background colour, while creation sets a tint list; both
-                // read InkColor.
-                Control.SetBackgroundColor(Element.InkColor.ToAndroid());
+                // The tint list changes, as at creation, so the button keeps its shaped background.
+                Control.BackgroundTintList = ColorStateList.ValueOf(Element.InkColor.ToAndroid());
             }
             if (e.PropertyName == Button.ImageProperty.PropertyName)
             {
@@ -85,17 +84,18 @@ namespace TransportMap.Droid
             }
         }
         /// <summary>
-        /// Strips the extension and looks the name up as a drawable, e.g. "zoom_in.png" becomes
-        /// "zoom_in". A name without a dot makes IndexOf return -1 and Substring throw.
+        /// Strips the extension, if any, and looks the name up as a drawable, e.g. "zoom_in.png"
+        /// becomes "zoom_in".
         /// </summary>
         Drawable GetDrawableImage(FileImageSource buttonImage)
         {
             Context context = (Context)CurrentActivity.Current.Activity;
 
-            string buttonImageName = buttonImage.File.Substring(0, buttonImage.File.IndexOf("."));
-            // GetIdentifier returns 0 when no drawable has that name.
+            int dot = buttonImage.File.IndexOf(".");
+            string buttonImageName = dot < 0 ? buttonImage.File : buttonImage.File.Substring(0, dot);
+            // GetIdentifier returns 0 when no drawable has that name; the button then shows none.
             int resId = context.Resources.GetIdentifier(buttonImageName, "drawable", Context.PackageName);
-            return ContextCompat.GetDrawable(context, resId);
+            return resId == 0 ? null : ContextCompat.GetDrawable(context, resId);
         }
     }
 }

@@ -73,9 +73,8 @@ namespace TransportMap.Droid
             Logger.Logger.Log($"Labeled stations count: {tr_stations.Count}", nameof(DrawStationPlates));
             foreach (var station in tr_stations)
             {
-                // Second pass over the same stations; a station appearing twice reaches the Add
-                // below twice and throws on the duplicate key.
-                if (!stations.ContainsKey(station.StationID))
+                // Second pass over the same stations; a station appearing twice is drawn once.
+                if (!stations.ContainsKey(station.StationID) || plates.ContainsKey(station.StationID.ToString()))
                     continue;
 
                 int PlateWidthW = 0;
