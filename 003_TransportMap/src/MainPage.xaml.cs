@@ -183,8 +183,9 @@ namespace TransportMap {
 		///<param name="sender">Event source</param>
 		///<param name="e">Event data</param>
 		async void FABClicked (object sender, EventArgs e) {
-			// Both the way and saved-route cases save the current route; only with neither does
-			// the button fall through to the map download.
+			// Both the way and saved-route cases go through SaveCurrentRoute, which saves a current
+			// way if there is one and opens the saved routes list; only with neither does the
+			// button fall through to the map download.
 			if (MapVM.Instance.IsWaysNotEmpty) { //If there's a line
 				MapVM.Instance.SaveCurrentRoute ();
 			} else if (MapVM.Instance.IsRoutesListButtonVisible) { //If there're routes

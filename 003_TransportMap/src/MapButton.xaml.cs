@@ -79,8 +79,8 @@ namespace TransportMap
 
         /// <summary>
         /// Runs only when IsChecked actually changes, so images assigned later are not shown until
-        /// the next change (but for a first image). Anything other than true shows the unchecked
-        /// image.
+        /// the next change, but for a first unchecked image (see ImageUnchecked). Anything other
+        /// than true shows the unchecked image.
         /// </summary>
         private static void IsCheckedChanged(BindableObject bindable, object oldValue, object newValue)
         {
