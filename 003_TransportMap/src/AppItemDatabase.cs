@@ -88,8 +88,8 @@ namespace TransportMap
         #region Debug
         public async void Result(string m, SQLiteAsyncConnection db, int i)
         {
-            int query = await db.ExecuteAsync("INSERT INTO setting VALUES (null, ?, ?)", m + App.TimeStamp.ToString() + i.ToString(), (i + 10000));
-            Console.WriteLine(m + " iteration " + i.ToString() + " result " + query.ToString());
+            int rowsAffected = await db.ExecuteAsync("INSERT INTO setting VALUES (null, ?, ?)", m + App.TimeStamp.ToString() + i.ToString(), (i + 10000));
+            Console.WriteLine(m + " iteration " + i.ToString() + " result " + rowsAffected.ToString());
         }
         #endregion
 
@@ -98,8 +98,8 @@ namespace TransportMap
         {
             // let's copy database
             string fromDBpath = "TransportMap.Assets."+srcFileName;
-            var assemblyer = Assembly.GetExecutingAssembly();
-            using Stream stream = assemblyer.GetManifestResourceStream(fromDBpath);
+            var assembly = Assembly.GetExecutingAssembly();
+            using Stream stream = assembly.GetManifestResourceStream(fromDBpath);
             using FileStream destinationStream = File.Create(dstFilePath);
             stream.CopyTo(destinationStream);
         }
@@ -233,7 +233,7 @@ namespace TransportMap
         {
             TimeLogger log = TimeLogger.StartLog("GetPairsAsync");
 
-            List<TransportPairWithLine> result = await Task.Run(() =>
+            return await Task.Run(() =>
             {
                 lock (pairsLock)
                 {
@@ -255,8 +255,6 @@ namespace TransportMap
                         "ORDER BY tt.SO, tl.ID, tr.SO");
                 }
             });
-
-            return result;
         }
 
         List<Schedule> schedules = null;
@@ -321,9 +319,9 @@ namespace TransportMap
 
         public async Task<List<TransportStation>> GetMainStationsAsync()
         {
-            List<TransportStation> staions = await GetStationsAsync();
+            List<TransportStation> stations = await GetStationsAsync();
 
-            return staions.FindAll(x => x.Main == 1);
+            return stations.FindAll(x => x.Main == 1);
         }
 
         List<TransportStation> lastStations = null;
@@ -396,13 +394,9 @@ namespace TransportMap
         /// <returns>Список объектов</returns>
         private List<T> MainQuery<T>(string query, params object[] args) where T : new()
         {
-            var guid = Guid.NewGuid();
-
             lock (main)
             {
-                List<T> result = new List<T>();
-                result = main.Query<T>(query, args);
-                return result;
+                return main.Query<T>(query, args);
             }
         }
 
@@ -416,13 +410,9 @@ namespace TransportMap
         private async Task<List<T>> MainQueryAsync<T>(string query, params object[] args) where T : new()
         {
             return await Task.Run(() => {
-                var guid = Guid.NewGuid();
-
                 lock (main)
                 {
-                    List<T> result = new List<T>();
-                    result = main.Query<T>(query, args);
-                    return result;
+                    return main.Query<T>(query, args);
                 }
             });
         }
@@ -440,8 +430,6 @@ namespace TransportMap
                 bool result = false;
                 try
                 {
-                    var guid = Guid.NewGuid();
-
                     lock (main)
                     {
                         main.Execute(query, args);

@@ -11,7 +11,7 @@ namespace TransportMap
     /// </summary>
     public interface IMapboxMethods
     {
-        Task SetPointFeatureSource(List<TPointFeature> customPointFeatures, string pointSourceId, bool comparePropStateOff = false);
+        Task SetPointFeatureSource(List<TPointFeature> customPointFeatures, string pointSourceId, bool cluster = false);
         Task SetLineFeatureSource(List<TLineFeature> customLineFeatures, string lineSourceId);
         void SetColors(Dictionary<int, string> colorList);
         void AddLayers(List<LayerParameters> layers);

@@ -84,14 +84,14 @@ namespace TransportMap
         /// </summary>
         private static void IsCheckedChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            MapButton tb = (MapButton)bindable;
+            MapButton button = (MapButton)bindable;
             if (newValue is bool && (bool)newValue)
             {
-                tb.ImageSource = tb.ImageChecked;
+                button.ImageSource = button.ImageChecked;
             }
             else
             {
-                tb.ImageSource = tb.ImageUnchecked;
+                button.ImageSource = button.ImageUnchecked;
             }
         }
 

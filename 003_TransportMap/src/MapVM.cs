@@ -508,42 +508,42 @@ namespace TransportMap
         {
             if (string.IsNullOrEmpty(action) || action.ToLower()[0] != '#')
             {
-                if (ScriptParser.TryParse(action.ToLower(), "target_duration\\=([0-9.]+)", out double res))
+                if (ScriptParser.TryParse(action.ToLower(), "target_duration\\=([0-9.]+)", out double newTargetDuration))
                 {
-                    targetDuration = res;
+                    targetDuration = newTargetDuration;
                 }
-                else if (ScriptParser.TryParse(action.ToLower(), "target_lon\\=([0-9.]+)", out double res2))
+                else if (ScriptParser.TryParse(action.ToLower(), "target_lon\\=([0-9.]+)", out double newTargetLon))
                 {
-                    targetLon = res2;
+                    targetLon = newTargetLon;
                 }
-                else if (ScriptParser.TryParse(action.ToLower(), "target_lat\\=([0-9.]+)", out double res3))
+                else if (ScriptParser.TryParse(action.ToLower(), "target_lat\\=([0-9.]+)", out double newTargetLat))
                 {
-                    targetLat = res3;
+                    targetLat = newTargetLat;
                 }
-                else if (ScriptParser.TryParse(action.ToLower(), "target_zoom\\=([0-9.]+)", out double res4))
+                else if (ScriptParser.TryParse(action.ToLower(), "target_zoom\\=([0-9.]+)", out double newTargetZoom))
                 {
-                    targetZoom = res4;
+                    targetZoom = newTargetZoom;
                 }
-                else if (ScriptParser.TryParse(action.ToLower(), "(?:zoom\\=|z\\=)([0-9.]+)", out double res5))
+                else if (ScriptParser.TryParse(action.ToLower(), "(?:zoom\\=|z\\=)([0-9.]+)", out double zoom))
                 {
-                    Mapbox.SetMapViewZoom(res5);
+                    Mapbox.SetMapViewZoom(zoom);
                 }
-                else if (ScriptParser.TryParse(action.ToLower(), "wait\\=([0-9.]+)", out double res6))
+                else if (ScriptParser.TryParse(action.ToLower(), "wait\\=([0-9.]+)", out double seconds))
                 {
-                    await Task.Delay((int)(res6 * 1000));
+                    await Task.Delay((int)(seconds * 1000));
                 }
-                else if (ScriptParser.TryParse(action.ToLower(), "progress_label\\=(.+)", out string res7))
+                else if (ScriptParser.TryParse(action.ToLower(), "progress_label\\=(.+)", out string label))
                 {
-                    LabelProgress = res7;
+                    LabelProgress = label;
                 }
-                else if (ScriptParser.TryParse(action.ToLower(), "progress\\=([0-9]+)", out int res8))
+                else if (ScriptParser.TryParse(action.ToLower(), "progress\\=([0-9]+)", out int progress))
                 {
-                    LoadingProgress = res8;
+                    LoadingProgress = progress;
                 }
-                else if (ScriptParser.TryParse(action.ToLower(), "hide_layer\\=(.+)", out string res9))
+                else if (ScriptParser.TryParse(action.ToLower(), "hide_layer\\=(.+)", out string layer))
                 {
-                    Mapbox.HideLayers(new string[] { res9 });
-                    NotificationManager.Notify(string.Format("Layer {0} has beed hidden", res9));
+                    Mapbox.HideLayers(new string[] { layer });
+                    NotificationManager.Notify(string.Format("Layer {0} has beed hidden", layer));
                 }
                 else if (action.ToLower() == "hide_gui")
                 {
@@ -557,28 +557,28 @@ namespace TransportMap
                 {
                     IsGUIVisible = true;
                 }
-                else if (ScriptParser.TryParse(action.ToLower(), "move_to_station\\=(.+)", out string res10))
+                else if (ScriptParser.TryParse(action.ToLower(), "move_to_station\\=(.+)", out string moveStationName))
                 {
-                    TransportStation transportStation = (await App.Database.GetStationsAsync()).Find((TransportStation x) => x.Main == 1 && x.SimplifiedName.ToLower().Contains(res10));
-                    if (transportStation != null)
+                    TransportStation station = (await App.Database.GetStationsAsync()).Find((TransportStation x) => x.Main == 1 && x.SimplifiedName.ToLower().Contains(moveStationName));
+                    if (station != null)
                     {
-                        Mapbox.SetCenter(transportStation.Lat, transportStation.Lon, nativeZoom);
+                        Mapbox.SetCenter(station.Lat, station.Lon, nativeZoom);
                     }
                 }
-                else if (ScriptParser.TryParse(action.ToLower(), "zoom_to_station\\=(.+)", out string res11))
+                else if (ScriptParser.TryParse(action.ToLower(), "zoom_to_station\\=(.+)", out string zoomStationName))
                 {
-                    TransportStation transportStation2 = (await App.Database.GetStationsAsync()).Find((TransportStation x) => x.Main == 1 && x.SimplifiedName.ToLower().Contains(res11));
-                    if (transportStation2 != null)
+                    TransportStation station = (await App.Database.GetStationsAsync()).Find((TransportStation x) => x.Main == 1 && x.SimplifiedName.ToLower().Contains(zoomStationName));
+                    if (station != null)
                     {
-                        Mapbox.SetCenter(transportStation2.Lat, transportStation2.Lon, 16.0);
+                        Mapbox.SetCenter(station.Lat, station.Lon, 16.0);
                     }
                 }
-                else if (ScriptParser.TryParse(action.ToLower(), "select_station\\=(.+)", out string res12))
+                else if (ScriptParser.TryParse(action.ToLower(), "select_station\\=(.+)", out string selectStationName))
                 {
-                    TransportStation transportStation3 = (await App.Database.GetStationsAsync()).Find((TransportStation x) => x.Main == 1 && x.SimplifiedName.ToLower().Contains(res12));
-                    if (transportStation3 != null)
+                    TransportStation station = (await App.Database.GetStationsAsync()).Find((TransportStation x) => x.Main == 1 && x.SimplifiedName.ToLower().Contains(selectStationName));
+                    if (station != null)
                     {
-                        await SelectStation(transportStation3.StationID);
+                        await SelectStation(station.StationID);
                     }
                 }
                 else if (action.ToLower() == "show_last_way")
@@ -596,7 +596,7 @@ namespace TransportMap
                         }
                     }
                 }
-                else if (ScriptParser.TryParse(action.ToLower(), "run\\=(.+)", out string res13))
+                else if (ScriptParser.TryParse(action.ToLower(), "run\\=(.+)", out string scriptName))
                 {
                     SearchText = string.Empty;
                     OnPropertyChanged("SearchText");
@@ -613,11 +613,11 @@ namespace TransportMap
                     await Task.Delay(1000);
                     SearchPlaceholder = GetSearchBarPlaceholder();
                     await Task.Delay(1000);
-                    string resource = "TransportMap.Assets.Scripts." + res13;
+                    string resource = "TransportMap.Assets.Scripts." + scriptName;
                     Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resource);
                     if (stream == null)
                     {
-                        NotificationManager.Notify(string.Format("Script {0} not found!", res13), null, 6000);
+                        NotificationManager.Notify(string.Format("Script {0} not found!", scriptName), null, 6000);
                     }
                     else
                     {
@@ -637,28 +637,28 @@ namespace TransportMap
             }
         }
 
-        public async void SelectObject(SelectedObject obj)
+        public async void SelectObject(SelectedObject selectedObject)
         {
-            if (obj == null || obj.Value == null)
+            if (selectedObject == null || selectedObject.Value == null)
             {
                 selected = null;
                 LayerManager.HideSelectedLine();
                 LayerManager.HideSelectedStation();
                 IsScheduleButtonVisible = false;
             }
-            else if (obj.Value is TransportLine)
+            else if (selectedObject.Value is TransportLine)
             {
-                TransportLine line = obj.Value as TransportLine;
+                TransportLine line = selectedObject.Value as TransportLine;
                 LayerManager.HideSelectedStation();
-                selected = obj;
+                selected = selectedObject;
                 await LoadSelectedLine(line, selected.Focus);
                 IsScheduleButtonVisible = true;
             }
-            else if (obj.Value is TransportStation)
+            else if (selectedObject.Value is TransportStation)
             {
-                TransportStation station = obj.Value as TransportStation;
+                TransportStation station = selectedObject.Value as TransportStation;
                 LayerManager.HideSelectedLine();
-                selected = obj;
+                selected = selectedObject;
                 await LoadSelectedStation(station);
                 IsScheduleButtonVisible = false;
             }
@@ -944,16 +944,16 @@ namespace TransportMap
             }
             if (stationsAcross.Count > 0)
             {
-                await Mapbox.SetPointFeatureSource(stationsAcross, "s-sd-stations-selected", comparePropStateOff: false);
+                await Mapbox.SetPointFeatureSource(stationsAcross, "s-sd-stations-selected", cluster: false);
                 if (NeedToPurchase)
                 {
-                    await Mapbox.SetPointFeatureSource(new List<TPointFeature>(), "s-stations-cons", comparePropStateOff: false);
-                    await Mapbox.SetPointFeatureSource(new List<TPointFeature>(), "s-stations-sec", comparePropStateOff: false);
+                    await Mapbox.SetPointFeatureSource(new List<TPointFeature>(), "s-stations-cons", cluster: false);
+                    await Mapbox.SetPointFeatureSource(new List<TPointFeature>(), "s-stations-sec", cluster: false);
                 }
                 else
                 {
-                    await Mapbox.SetPointFeatureSource(stationsConnections, "s-stations-cons", comparePropStateOff: false);
-                    await Mapbox.SetPointFeatureSource(stationsSecondary, "s-stations-sec", comparePropStateOff: false);
+                    await Mapbox.SetPointFeatureSource(stationsConnections, "s-stations-cons", cluster: false);
+                    await Mapbox.SetPointFeatureSource(stationsSecondary, "s-stations-sec", cluster: false);
                 }
                 LayerManager.ShowStationsAcross();
             }

@@ -28,10 +28,10 @@ namespace TransportMap.Data
             // Added first as a default so the end-of-line cases below only overwrite it; line ends
             // of other transport types keep st-default.
             point.Attributes.Add("STYLE", "st-default");
-            var TransportType = station.GetTransportType();
+            var transportType = station.GetTransportType();
             if (lastStations.Contains(station))
             {
-                switch (TransportType)
+                switch (transportType)
                 {
                     case TransportType.Metro:
                         point.Attributes["STYLE"] = "st-m-last"; //Line end on metro
@@ -97,7 +97,7 @@ namespace TransportMap.Data
             foreach (TransportStation station in stations)
             {
                 string sLineID = lineID.ToString();
-                bool ChangeLabel = lastStations.Contains(station);
+                bool isLastStation = lastStations.Contains(station);
                 // The first line ID becomes LINEID and the last becomes LINEIDSEC; a station with
                 // no lines gets line 0 and a small style.
                 int lineCount = station.GetLinesAcrossIDs().Count();
@@ -114,11 +114,11 @@ namespace TransportMap.Data
                     {
                         point.Attributes.Add("STYLE", "st-sec"); //Smaller white station
                     }
-                    else if (ChangeLabel && station.GetTransportType() == TransportType.Metro)
+                    else if (isLastStation && station.GetTransportType() == TransportType.Metro)
                     {
                         point.Attributes.Add("STYLE", "st-m-last"); //Line end on metro
                     }
-                    else if (ChangeLabel && (station.GetTransportType() == TransportType.Tram || station.GetTransportType() == TransportType.Train))
+                    else if (isLastStation && (station.GetTransportType() == TransportType.Tram || station.GetTransportType() == TransportType.Train))
                     {
                         point.Attributes.Add("STYLE", "st-r-last"); //Line end (not metro or bus)
                     }
@@ -211,8 +211,8 @@ namespace TransportMap.Data
             {
                 // Only the farthest child (the last after sorting) sets the radius; sr2 is 8 times
                 // sr1 because the zoom differs by 3 (2^3).
-                sr1 = FeatureProvider.abf(WebMercator.GetDistance(midLat, midLon, subStations.Last().Lat, subStations.Last().Lon),13);
-                sr2 = FeatureProvider.abf(WebMercator.GetDistance(midLat, midLon, subStations.Last().Lat, subStations.Last().Lon),16);
+                sr1 = FeatureProvider.ScaleDistanceToZoom(WebMercator.GetDistance(midLat, midLon, subStations.Last().Lat, subStations.Last().Lon),13);
+                sr2 = FeatureProvider.ScaleDistanceToZoom(WebMercator.GetDistance(midLat, midLon, subStations.Last().Lat, subStations.Last().Lon),16);
             }
             var point = new TPointFeature(mainStation.StationID,midLon,midLat);
             point.Attributes.Add("STATIONID", mainStation.StationID.ToString()); //ID of the station 
@@ -377,21 +377,21 @@ namespace TransportMap.Data
         /// </summary>
         public Func<int, IEnumerable<int>> Solve (List<TransportPairWithLine> pairs, TransportWay way)
         {
-            var arrays = new List<int>();
+            var stationIDs = new List<int>();
             foreach (TransportPairWithLine pair in pairs)
             {
-                if (!arrays.Contains(pair.StationIDA))
+                if (!stationIDs.Contains(pair.StationIDA))
                 {
-                    arrays.Add(pair.StationIDA);
+                    stationIDs.Add(pair.StationIDA);
                 }
 
-                if (!arrays.Contains(pair.StationIDB))
+                if (!stationIDs.Contains(pair.StationIDB))
                 {
-                    arrays.Add(pair.StationIDB);
+                    stationIDs.Add(pair.StationIDB);
                 }
             }
 
-            var vertices = arrays.ToArray();
+            var vertices = stationIDs.ToArray();
 
             Tuple<int, int>[] edges = new Tuple<int, int>[pairs.Count];
 
@@ -415,7 +415,7 @@ namespace TransportMap.Data
         {
             var result = new List<TLineFeature>();
 
-            bool ShowLabel = false;
+            bool lastShowLabel = false;
 
             // The default type never takes effect, because the first pair always triggers a split,
             // and the split sets St_Style.
@@ -441,7 +441,7 @@ namespace TransportMap.Data
                     || Lons.Count > 0 && lastStationID != pair.StationIDA && lastStationID != pair.StationIDB &&
                         firstStationID != pair.StationIDA && firstStationID != pair.StationIDB
                     || lastLabelName != pair.LabelName || zoomID != pair.MinPlateZoom
-                    || (!ShowLabel & showLabel) || (ShowLabel && !showLabel);
+                    || (!lastShowLabel & showLabel) || (lastShowLabel && !showLabel);
                 
                 if (splitLine)
 
@@ -524,7 +524,7 @@ namespace TransportMap.Data
                 }
 
                 lastLabelName = pair.LabelName;
-                ShowLabel = showLabel;
+                lastShowLabel = showLabel;
                 zoomID = pair.MinPlateZoom;
             }
             if (Lons.Count > 0)
@@ -554,7 +554,7 @@ namespace TransportMap.Data
         /// <summary>
         /// Scales a distance by 2^zoom / 65536; for example, distance 8 at zoom 16 gives 8.
         /// </summary>
-        internal static double abf(double distance, double zoom)
+        internal static double ScaleDistanceToZoom(double distance, double zoom)
         {
             return (distance * Math.Pow(2, zoom))/65536;
         }

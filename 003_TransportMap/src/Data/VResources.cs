@@ -12,9 +12,8 @@ namespace TransportMap.Data
 
         static public string SetLang(string lang)
         {
-            string s = lang;    
-            Resources.Language.Current = s;
-            return s;
+            Resources.Language.Current = lang;
+            return lang;
         }
     }
 }

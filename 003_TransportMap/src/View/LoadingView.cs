@@ -43,15 +43,15 @@ namespace TransportMap.View
             {
                 foreach (var child in Children)
                 {
-                    var progress = child as Xamarin.Forms.ProgressBar;
-                    if (progress != null)
+                    var progressBar = child as Xamarin.Forms.ProgressBar;
+                    if (progressBar != null)
                     {
                         // Zero jumps the bar back instantly instead of animating backwards over a
                         // second.
                         if (Progress == 0)
-                            progress.Progress = 0;
+                            progressBar.Progress = 0;
                         else
-                            await progress.ProgressTo(Progress / 100d, 1000, Easing.CubicInOut);
+                            await progressBar.ProgressTo(Progress / 100d, 1000, Easing.CubicInOut);
                     }
                 }
             }

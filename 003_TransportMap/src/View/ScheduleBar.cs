@@ -35,7 +35,7 @@ namespace TransportMap.View
 
         readonly RelativeLayout container;
         readonly ScrollView scroll;
-        readonly StackLayout scheduleGrid;
+        readonly StackLayout scheduleStack;
 
         List<Schedule> scheduleList;
 
@@ -118,8 +118,8 @@ namespace TransportMap.View
                 Constraint.RelativeToParent(parent => parent.Width),
                 Constraint.RelativeToParent(parent => parent.Height - 52));
 
-            scheduleGrid = new StackLayout();
-            scroll.Content = scheduleGrid;
+            scheduleStack = new StackLayout();
+            scroll.Content = scheduleStack;
 
             // Covers the bottom 36 strip and is exposed so the owner can attach gestures to it.
             TouchArea = new BoxView();
@@ -139,12 +139,12 @@ namespace TransportMap.View
         async Task RenderSchedule()
         {
             int render = ++renderCount;
-            await scheduleGrid.FadeTo(0, 120);
+            await scheduleStack.FadeTo(0, 120);
             // A newer render has started; it builds the timetable itself.
             if (render != renderCount)
                 return;
 
-            scheduleGrid.Children.Clear();
+            scheduleStack.Children.Clear();
 
             var scheduleGroup = new List<Schedule>();
 
@@ -154,7 +154,7 @@ namespace TransportMap.View
             {
                 string daysCode = scheduleList[i].Days;
 
-                scheduleGrid.Children.Add(new ScheduleHeaderGrid(scheduleList[i]));
+                scheduleStack.Children.Add(new ScheduleHeaderGrid(scheduleList[i]));
                 scheduleGroup.Add(scheduleList[i]);
 
                 while (++i < scheduleList.Count && daysCode == scheduleList[i].Days)
@@ -167,7 +167,7 @@ namespace TransportMap.View
                 if (render != renderCount)
                     return;
 
-                scheduleGrid.Children.Add(sg);
+                scheduleStack.Children.Add(sg);
                 // The list is reused for the next group, so it is cleared only after the grid has
                 // been built from it.
                 scheduleGroup.Clear();
@@ -175,7 +175,7 @@ namespace TransportMap.View
 
             Device.BeginInvokeOnMainThread(() =>
             {
-                scheduleGrid.FadeTo(1, 120);
+                scheduleStack.FadeTo(1, 120);
             });
         }
 

@@ -409,10 +409,10 @@ namespace TransportMap.View
         /// On badge clicked : called when a Found Line badge or Found Station badge is clicked.
         /// Set the value of the Selected
         /// </summary>
-        private void BadgeClicked(object obj)
+        private void BadgeClicked(object item)
         {
             // Clear selected and set a new SelectedObject to be triggered again.
-            this.Selected = new SelectedObject (obj) { Focus = true };
+            this.Selected = new SelectedObject (item) { Focus = true };
         }
 
         /// <summary>

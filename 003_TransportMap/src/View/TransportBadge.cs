@@ -92,8 +92,8 @@ namespace TransportMap.View
             Margin = new Thickness(0, 0, 4, 4);
 
             tap = new TapGestureRecognizer();
-            // Show relies on the sender being this badge to reach Line or Station.
-            tap.Tapped += Show;
+            // Tapped relies on the sender being this badge to reach Line or Station.
+            tap.Tapped += Tapped;
             GestureRecognizers.Add(tap);
         }
 
@@ -187,7 +187,7 @@ namespace TransportMap.View
         /// </summary>
         public void SetLine(TransportLine line)
         {
-            // Line and Station are exclusive. Setting one always clears the other, and Show and
+            // Line and Station are exclusive. Setting one always clears the other, and Tapped and
             // RefreshView depend on that.
             Station = null;
             Line = line;
@@ -235,7 +235,7 @@ namespace TransportMap.View
         /// <summary>
         /// When tapped on, raise OnClick with the line and/or station of the badge.
         /// </summary>
-        private void Show(object sender, EventArgs e)
+        private void Tapped(object sender, EventArgs e)
         {
             TransportBadge badge = sender as TransportBadge;
             // OnClick gets the line or the station itself, not the badge. With no subscriber, a

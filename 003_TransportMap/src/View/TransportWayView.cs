@@ -125,11 +125,10 @@ namespace TransportMap.View
         public TransportWayView()
         {
             // Footer
-            RelativeLayout footerContainer = new RelativeLayout
+            footer = new RelativeLayout
             {
                 BackgroundColor = Color.White
             };
-            footer = footerContainer;
             // The footer sits just below the route strip (VisibleOffset + 4) and is revealed by
             // translating the whole view upward.
             Children.Add(
@@ -411,9 +410,9 @@ namespace TransportMap.View
                         double previousFramesWidth = 0;
                         // The cast assumes every child is a Frame; anything else added to
                         // container throws here.
-                        foreach (Frame way in this.container.Children)
+                        foreach (Frame frame in this.container.Children)
                         {
-                            previousFramesWidth += way.Width + WAY_SPACING;
+                            previousFramesWidth += frame.Width + WAY_SPACING;
                         }
 
                         TransportWayFrame newWayView = new TransportWayFrame()
@@ -684,9 +683,9 @@ namespace TransportMap.View
             }
         }
 
-        private void BadgeClicked(object obj)
+        private void BadgeClicked(object item)
         {
-            this.Selected = new SelectedObject(obj);
+            this.Selected = new SelectedObject(item);
         }
         #endregion
     }

@@ -84,11 +84,11 @@ namespace TransportMap.Utils.Unicode
                 {
                     // The high byte selects a table of 256 mappings and the low byte indexes into
                     // it, so each table must hold 256 entries.
-                    int index1 = ch >> 8;
-                    int index2 = ch & 255;
+                    int highByte = ch >> 8;
+                    int lowByte = ch & 255;
 
-                    if (characters.TryGetValue(index1, out string[] mappings))
-                        sb.Append(mappings[index2]);
+                    if (characters.TryGetValue(highByte, out string[] mappings))
+                        sb.Append(mappings[lowByte]);
                 }
             }
 
@@ -100,11 +100,11 @@ namespace TransportMap.Utils.Unicode
             if (c < 128)
                 return new string(c, 1);
 
-            int index1 = c >> 8;
-            int index2 = c & 255;
+            int highByte = c >> 8;
+            int lowByte = c & 255;
 
-            if (characters.TryGetValue(index1, out string[] mappings))
-                return mappings[index2];
+            if (characters.TryGetValue(highByte, out string[] mappings))
+                return mappings[lowByte];
 
             return "";
         }
