@@ -23,7 +23,7 @@ namespace TransportMap
 
         public App ()
         {
-            TripHubClient.AppID = 29;
+            TripHubClient.AppID = MapProperties.APP_ID;
             TripHubClient.AppType = AppType.Transport;
             InitializeComponent();
 

@@ -121,7 +121,7 @@ namespace TransportMap
 
         public static async Task<int> GetRemoteDatabaseVersionAndCheckValueWithLocal(IPreferences pref)
         {
-            var remote = await UpdateDatabase.GetRemoteDatabaseVersion(29);
+            var remote = await UpdateDatabase.GetRemoteDatabaseVersion(MapProperties.APP_ID);
             if(remote > pref.GetInt(LOCAL_DB_VERSION)) return remote;
             else return -1;
         }
@@ -129,7 +129,7 @@ namespace TransportMap
         public async Task<bool> Update(IPreferences pref, int remoteVersion, bool debug = false)
         {
             string dest = GetDestinationFile();
-            if (await UpdateDatabase.DownloadNewDatabaseFileAsync(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), LOCAL_DB_NAME_TMP), 29, debug))
+            if (await UpdateDatabase.DownloadNewDatabaseFileAsync(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), LOCAL_DB_NAME_TMP), MapProperties.APP_ID, debug))
             {
                 main.Close();
                 try

@@ -102,7 +102,7 @@ namespace TransportMap
 
         private string searchPlaceholder = GetSearchBarPlaceholder();
 
-        private double targetDuration = 3, targetLat = 51.11, targetLon = 17.03, targetZoom = 11;
+        private double targetDuration = 3, targetLat = MapProperties.MAP_START_LAT, targetLon = MapProperties.MAP_START_LON, targetZoom = MapProperties.MAP_START_ZOOM;
 
         public ObservableCollection<TransportRoute> RoutesList { get; } = new ObservableCollection<TransportRoute>();
 
@@ -680,7 +680,7 @@ namespace TransportMap
 
         public void ScaleToStart()
         {
-            Mapbox.SetCenter(51.11, 17.03, nativeZoom);
+            Mapbox.SetCenter(MapProperties.MAP_START_LAT, MapProperties.MAP_START_LON, nativeZoom);
         }
 
         public void SetMapUninitialized()
@@ -768,7 +768,7 @@ namespace TransportMap
                         case "l-label-station-m-transit":
                         case "l-label-station-r":
                         case "l-label-station-r-last":
-                            defaultOpacities[i] = 0.2f;
+                            defaultOpacities[i] = MapConst.FADED_OPACITY;
                             break;
                         case "l-i-station-r":
                         case "l-station-b":
@@ -785,7 +785,7 @@ namespace TransportMap
                         case "l-line-label-14":
                         case "l-line-label-15":
                         case "l-line-label-16":
-                            defaultOpacities[i] = 0.3f;
+                            defaultOpacities[i] = MapConst.FADED_OPACITY_STATIONS;
                             break;
                     }
                 }
@@ -813,7 +813,7 @@ namespace TransportMap
                         case "l-label-station-m-transit":
                         case "l-label-station-r":
                         case "l-label-station-r-last":
-                            defaultOpacities[i] = 0.2f;
+                            defaultOpacities[i] = MapConst.FADED_OPACITY;
                             break;
                         case "l-station-hl":
                         case "l-i-station-r":
@@ -839,7 +839,7 @@ namespace TransportMap
                         case "l-line-label-14-hl":
                         case "l-line-label-15-hl":
                         case "l-line-label-16-hl":
-                            defaultOpacities[i] = 0.3f;
+                            defaultOpacities[i] = MapConst.FADED_OPACITY_STATIONS;
                             break;
                     }
                 }

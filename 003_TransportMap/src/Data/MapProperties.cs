@@ -3,7 +3,7 @@ namespace TransportMap.Data
     public class MapProperties
     {
         /// <summary>
-        /// Sent as the id query parameter to the update server.
+        /// Sent as the id query parameter to the update server, and as app_id with the feedback.
         /// </summary>
         public const int APP_ID = 29;
 
