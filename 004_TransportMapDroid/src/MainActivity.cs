@@ -82,7 +82,7 @@ namespace TransportMap.Droid
             // it still uses this activity's window.
             CrossCurrentActivity.Current.Activity.RunOnUiThread(() =>
             {
-                duration = duration > 0 ? duration : (int)Snackbar.LengthIndefinite;
+                duration = duration > 0 ? duration : Snackbar.LengthIndefinite;
                 try
                 {
                     Snackbar
@@ -103,7 +103,7 @@ namespace TransportMap.Droid
             CrossCurrentActivity.Current.Activity.RunOnUiThread(() =>
             {
 
-                duration = duration > 0 ? duration : (int)Snackbar.LengthIndefinite;
+                duration = duration > 0 ? duration : Snackbar.LengthIndefinite;
                 try
                 {
                     Snackbar
@@ -314,8 +314,8 @@ namespace TransportMap.Droid
 
             if (isLocation)
             {
-                var loc = await CheckAndRequestPermissionAsync(new Xamarin.Essentials.Permissions.LocationWhenInUse());
-                if (loc != PermissionStatus.Granted)
+                var locationStatus = await CheckAndRequestPermissionAsync(new Xamarin.Essentials.Permissions.LocationWhenInUse());
+                if (locationStatus != PermissionStatus.Granted)
                 {
                     return false;
                 }
@@ -323,8 +323,8 @@ namespace TransportMap.Droid
 
             if (isReadPhoneState)
             {
-                var loc = await CheckAndRequestPermissionAsync(new ReadPhoneStatePermission());
-                if (loc != PermissionStatus.Granted)
+                var phoneStateStatus = await CheckAndRequestPermissionAsync(new ReadPhoneStatePermission());
+                if (phoneStateStatus != PermissionStatus.Granted)
                 {
                     return false;
                 }

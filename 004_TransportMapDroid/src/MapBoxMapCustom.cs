@@ -230,7 +230,7 @@ namespace TransportMap.Droid
                     // is drawn on its own.
                     GeoJsonOptions geoJsonOptions = new GeoJsonOptions()
                         .WithCluster(true)
-                        .WithClusterMaxZoom(14)
+                        .WithClusterMaxZoom(MapConst.MAX_CLUSTER_ZOOM)
                         .WithClusterRadius(50);
 
                     Map.Style.AddSource(new GeoJsonSource(pointSourceId, FeatureCollection.FromFeatures(pointFeatures), geoJsonOptions));
@@ -277,11 +277,11 @@ namespace TransportMap.Droid
             foreach (var color in colorList)
             {
                 Color c = Color.ParseColor("#" + color.Value);
-                colors[i] = CreateStop(color.Key.ToString(), Com.Mapbox.Mapboxsdk.Style.Expressions.Expression.Color((int)c));
+                colors[i] = CreateStop(color.Key.ToString(), Com.Mapbox.Mapboxsdk.Style.Expressions.Expression.Color(c));
                 // The darker variant keeps 40 % of each channel and forces full opacity. For
                 // example, FF8000 (255,128,0) becomes (102,51,0); the fractions are truncated
                 // toward zero.
-                darkenColors[i] = CreateStop(color.Key.ToString(), Com.Mapbox.Mapboxsdk.Style.Expressions.Expression.Color((int)Color.Argb(255, (int)(Color.GetRedComponent((int)c) * 0.4f), (int)(Color.GetGreenComponent((int)c) * 0.4f), (int)(Color.GetBlueComponent((int)c) * 0.4f))));
+                darkenColors[i] = CreateStop(color.Key.ToString(), Com.Mapbox.Mapboxsdk.Style.Expressions.Expression.Color(Color.Argb(255, (int)(Color.GetRedComponent(c) * MapConst.DARKEN_COLOR), (int)(Color.GetGreenComponent(c) * MapConst.DARKEN_COLOR), (int)(Color.GetBlueComponent(c) * MapConst.DARKEN_COLOR))));
                 i++;
             }
         }
@@ -935,7 +935,7 @@ namespace TransportMap.Droid
             // 2-second animation.
             if (Math.Abs(Map.CameraPosition.Zoom - newZoom) > 0.01)
             {
-                Map.AnimateCamera(CameraUpdateFactory.ZoomTo((float)newZoom), 2000);
+                Map.AnimateCamera(CameraUpdateFactory.ZoomTo((float)newZoom), MapConst.ZOOM_TIME_MS);
             }
         }
 

@@ -48,7 +48,7 @@ namespace TransportMap.Droid
                 fab.Click += OnFABClick;
                 // The image is resolved by resource name, so the Forms image file name must match
                 // a drawable in this package.
-                fab.SetImageDrawable(GetDrawableImage(((Button)Element).Image));
+                fab.SetImageDrawable(GetDrawableImage(Element.Image));
                 fab.BackgroundTintList = ColorStateList.ValueOf(Element.InkColor.ToAndroid());
 
                 SetNativeControl(fab);
@@ -80,7 +80,7 @@ namespace TransportMap.Droid
             }
             if (e.PropertyName == Button.ImageProperty.PropertyName)
             {
-                Control.SetImageDrawable(GetDrawableImage(((Button)Element).Image));
+                Control.SetImageDrawable(GetDrawableImage(Element.Image));
             }
         }
         /// <summary>
@@ -89,7 +89,7 @@ namespace TransportMap.Droid
         /// </summary>
         Drawable GetDrawableImage(FileImageSource buttonImage)
         {
-            Context context = (Context)CurrentActivity.Current.Activity;
+            Context context = CurrentActivity.Current.Activity;
 
             int dot = buttonImage.File.IndexOf(".");
             string buttonImageName = dot < 0 ? buttonImage.File : buttonImage.File.Substring(0, dot);

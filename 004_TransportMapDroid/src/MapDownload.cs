@@ -48,8 +48,7 @@ namespace TransportMap.Droid {
             Mapbox.Offline.OfflineManager offlineManager = Mapbox.Offline.OfflineManager.GetInstance(Android.App.Application.Context);
 
             // Create a bounding box for the offline region
-            string value = MapProperties.map_bounds;
-            string[] values = value.Split(new char[] { ';' });
+            string[] values = MapProperties.map_bounds.Split(new char[] { ';' });
             // The packed string holds min zoom, max zoom, then four coordinates in hundredths of a
             // degree.
             double mapMinZoom = double.Parse(values[0], System.Globalization.CultureInfo.InvariantCulture); // 10
@@ -85,7 +84,7 @@ namespace TransportMap.Droid {
             // metadata.
             try
             {
-                Context context = (Context)CurrentActivity.Current.Activity;
+                Context context = CurrentActivity.Current.Activity;
                 JSONObject jsonObject = new JSONObject();
                 // The region name is stored under REGION_NAME as UTF-8 JSON so the region can be
                 // identified later.

@@ -30,6 +30,7 @@ using Com.Mapbox.Geojson;
 using Com.Mapbox.Mapboxsdk.Style.Expressions;
 using TransportMap.View;
 using TransportMap.Logger;
+using TransportMap.Map;
 using Android.Views;
 using AndroidX.Lifecycle;
 using Java.Interop;
@@ -121,8 +122,8 @@ namespace TransportMap.Droid
                     using (var options = MapboxMapOptions.CreateFromAttributes(mainActivity))
                     {
                         // The zoom range 10 to 16 matches the range downloaded for offline use.
-                        options.InvokeMaxZoomPreference(16d);
-                        options.InvokeMinZoomPreference(10d);
+                        options.InvokeMaxZoomPreference(MapConst.MAX_ZOOM);
+                        options.InvokeMinZoomPreference(MapConst.MIN_ZOOM);
 
                         mainActivity.mapView = new MapView(CurrentActivity.Current.Activity, options);
                     }
@@ -154,16 +155,16 @@ namespace TransportMap.Droid
         //======================================================================================
         #region Implementation of IOnMapReadyCallback
 
-        public void OnMapReady(MapboxMap p0)
+        public void OnMapReady(MapboxMap mapboxMap)
         {
             Logger.Write("MapViewRenderer.OnMapReady()>");
 
-            if (p0 == null)
+            if (mapboxMap == null)
             {
                 return;
             }
             // The map must be stored before AddMapEvents, which returns early when it is null.
-            mainActivity.map = p0;
+            mainActivity.map = mapboxMap;
 
             // Set streets style - by default
             mainActivity.map.SetStyle("mapbox://styles/mapbox/streets-v9");
@@ -245,7 +246,7 @@ namespace TransportMap.Droid
             PointF tapPoint = mainActivity.map.Projection.ToScreenLocation(args.P0);
             // The density is rounded before scaling, e.g. 2.625 gives 3, so the radius is 24 px
             // and the hit box is 48 by 48 px.
-            float clickRadius = CLICK_RADIUS_DP * (float)Math.Round((double)Context.Resources.DisplayMetrics.Density);
+            float clickRadius = CLICK_RADIUS_DP * (float)Math.Round(Context.Resources.DisplayMetrics.Density);
             RectF tapRect = new RectF(tapPoint.X - clickRadius, tapPoint.Y - clickRadius,
                                       tapPoint.X + clickRadius, tapPoint.Y + clickRadius);
 

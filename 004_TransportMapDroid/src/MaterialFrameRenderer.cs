@@ -45,7 +45,7 @@ namespace TransportMap.Droid
         void UpdateElevation()
         {
             // Platform elevation not supported, so don't try to use it
-            if ((int)Build.VERSION.SdkInt < 21)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.Lollipop)
             {
                 return;
             }

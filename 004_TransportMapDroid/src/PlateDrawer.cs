@@ -332,10 +332,10 @@ namespace TransportMap.Droid
                     string lastLineColor = lines.Last().Color;
                     paintForPlates.Color = Color.ParseColor($"#{lastLineColor}");
                     cover.DrawRoundRect(0, 0, TotalTextLength, PlateHeightK, PlateRadius, PlateRadius, paintForPlates);
-                    double _st = TextPaddingK;
+                    double textX = TextPaddingK;
                     for (int i = 0; i < lines.Count; i++)
                     {
-                        double _rw = Math.Ceiling(paintForPlates.MeasureText(lines[i].Name));
+                        double textWidth = Math.Ceiling(paintForPlates.MeasureText(lines[i].Name));
                         if (lines[i].Color != lastLineColor)
                         {
                             paintForPlates.Color = Color.ParseColor($"#{lines[i].Color}");
@@ -346,22 +346,22 @@ namespace TransportMap.Droid
                                 // covered by the next segment.
                                 if (lines.Count > 2)
                                 {
-                                    cover.DrawRoundRect((float)_st - TextPaddingK, 0, (float)(_st + _rw + TextPaddingK + PlateRadius), PlateHeightK, PlateRadius, PlateRadius, paintForPlates);
+                                    cover.DrawRoundRect((float)textX - TextPaddingK, 0, (float)(textX + textWidth + TextPaddingK + PlateRadius), PlateHeightK, PlateRadius, PlateRadius, paintForPlates);
                                 }
                                 else
                                 {
-                                    cover.DrawRoundRect((float)_st - TextPaddingK, 0, (float)(_st + _rw + TextPaddingK), PlateHeightK, PlateRadius, PlateRadius, paintForPlates);
+                                    cover.DrawRoundRect((float)textX - TextPaddingK, 0, (float)(textX + textWidth + TextPaddingK), PlateHeightK, PlateRadius, PlateRadius, paintForPlates);
                                 }
                             }
                             else
                             {
-                                cover.DrawRect((float)_st - TextPaddingK, 0, (float)(_st + _rw + TextPaddingK), PlateHeightK, paintForPlates);
+                                cover.DrawRect((float)textX - TextPaddingK, 0, (float)(textX + textWidth + TextPaddingK), PlateHeightK, paintForPlates);
                             }
                         }
                         // Text colour is chosen to contrast with the line's colour.
                         paintForPlates.Color = GetCounterColor(lines[i].Color);
-                        cover.DrawText(lines[i].Name, (float)_st, PlateHeightK * 0.78f, paintForPlates);
-                        _st += _rw + 2 * TextPaddingK;
+                        cover.DrawText(lines[i].Name, (float)textX, PlateHeightK * 0.78f, paintForPlates);
+                        textX += textWidth + 2 * TextPaddingK;
                     }
                     foreach (var Pair in kv.Value.Pairs)
                     {
