@@ -45,13 +45,13 @@ namespace TransportMap.Data
 
             // A non-numeric or non-positive topLineID adds no ABCOLOR, but it is still stored
             // unchanged as LINEID.
-            if (int.TryParse(topLineID, out var toplineID))
+            if (int.TryParse(topLineID, out var parsedTopLineID))
             {
-                if (toplineID > 0)
+                if (parsedTopLineID > 0)
                 {
                     // The AB letter is drawn in whichever of white or black GetCounterColor picks
                     // against the line colour.
-                    point.Attributes.Add("ABCOLOR", Util.GetCounterColor(Color.FromHex(colors[toplineID])) == Color.White ? "white" : "black");
+                    point.Attributes.Add("ABCOLOR", Util.GetCounterColor(Color.FromHex(colors[parsedTopLineID])) == Color.White ? "white" : "black");
                 }
             }
 
